@@ -13,7 +13,7 @@ namespace Project_PELVOMEX_monitor
         // **************************************************
         void GetAddressOfMeterDeviceAnswer(wMBusModule.Confirmation_LocalDataStruct Data, wMBusModule.IdentificatorStruct IdentStruct)
         {
-            if (Data._AskType == wMBusModule.Command.ERROR_ANSWER)
+            if (Data._AskType == wMBusModule.Command.Confirmation)
             {
                 tb_answer.Invoke((MethodInvoker)delegate()
                 {
@@ -153,7 +153,7 @@ namespace Project_PELVOMEX_monitor
         }
         void GetMeterSpecificEncryptionKeyAnswer(wMBusModule.Confirmation_LocalDataStruct Data)
         {
-            if (Data._AskType == wMBusModule.Command.ERROR_ANSWER)
+            if (Data._AskType == wMBusModule.Command.Confirmation)
             {
                 tb_answer.Invoke((MethodInvoker)delegate()
                 {
@@ -229,7 +229,7 @@ namespace Project_PELVOMEX_monitor
             {
                 tb_answer.AppendText("Ответ на [Удалить измеритель по ID]: [" + Data._ConfirmCodeStr + "]" + Environment.NewLine);
             });
-            if (NeedAddMeter && Data._ConfirmCode == (int)wMBusModule.ConfirmCode.OK)
+            if (NeedAddMeter && Data._ConfirmCode == (int)wMBusModule.ConfirmationCode.OK)
             {
                 // Если идет процесс отправки/подключения, то подключение начинается
                 // после того как измеритель будет отключен.
@@ -284,7 +284,7 @@ namespace Project_PELVOMEX_monitor
         }
         private void GetNumberOfConnectedDevicesAnswer(wMBusModule.Confirmation_LocalDataStruct Data)
         {
-            if (Data._AskType == wMBusModule.Command.ERROR_ANSWER)
+            if (Data._AskType == wMBusModule.Command.Confirmation)
             {
                 tb_answer.Invoke((MethodInvoker)delegate()
                 {
@@ -306,7 +306,7 @@ namespace Project_PELVOMEX_monitor
         /// </summary>
         private void OtherAnswer(wMBusModule.Confirmation_LocalDataStruct Data)
         {
-            if (Data._AskType == wMBusModule.Command.ERROR_ANSWER)
+            if (Data._AskType == wMBusModule.Command.Confirmation)
             {
                 tb_answer.Invoke((MethodInvoker)delegate()
                 {

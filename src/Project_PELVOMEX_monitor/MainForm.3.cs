@@ -54,7 +54,7 @@ namespace Project_PELVOMEX_monitor
                     {
                         lb_currtimevalue.Invoke(new MethodInvoker(delegate { lb_currtimevalue.Text = Utils.ConvertDateTimeFormatToString(VDBs[0]._Data); }));
                     }
-                    else if (VDBs[0]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[0]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currtimevalue.Invoke(new MethodInvoker(delegate { lb_currtimevalue.Text = "No data"; }));
                     }
@@ -68,7 +68,7 @@ namespace Project_PELVOMEX_monitor
                     {
                         lb_currvolumeheatvalue.Invoke(new MethodInvoker(delegate { lb_currvolumeheatvalue.Text = VDBs[1]._VIF.getValueAndMeasure(VDBs[1]._Data); }));
                     }
-                    else if (VDBs[1]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[1]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currvolumeheatvalue.Invoke(new MethodInvoker(delegate { lb_currvolumeheatvalue.Text = "No data"; }));
                     }
@@ -84,7 +84,7 @@ namespace Project_PELVOMEX_monitor
                         TimeSpan TS = new TimeSpan(0, 0, (int)BitConverter.ToUInt32(VDBs[2]._Data, 0));
                         lb_currontimevalue.Invoke(new MethodInvoker(delegate { lb_currontimevalue.Text = ((long)TS.TotalHours).ToString() + ":" + TS.ToString("mm\\:ss"); }));
                     }
-                    else if (VDBs[2]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[2]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currontimevalue.Invoke(new MethodInvoker(delegate { lb_currontimevalue.Text = "No data"; }));
                     }
@@ -95,7 +95,7 @@ namespace Project_PELVOMEX_monitor
                         TimeSpan TS = new TimeSpan(0, 0, (int)BitConverter.ToUInt32(VDBs[3]._Data, 0));
                         lb_currworktimevalue.Invoke(new MethodInvoker(delegate { lb_currworktimevalue.Text = ((long)TS.TotalHours).ToString() + ":" + TS.ToString("mm\\:ss"); }));
                     }
-                    else if (VDBs[3]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[3]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currworktimevalue.Invoke(new MethodInvoker(delegate { lb_currworktimevalue.Text = "No data"; }));
                     }
@@ -113,20 +113,20 @@ namespace Project_PELVOMEX_monitor
                             VzljotwMBusDevices.NS NSFlags = (VzljotwMBusDevices.NS)BitConverter.ToUInt16(VDBs[4]._Data, 0);
                             // Green means the flag is set and red means it is clear. Panels 6 and
                             // 7 are not used, so NS7 to NS11 go to panels 8 to 12.
-                            pnl_c_0.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS1)) { pnl_c_0.BackColor = Color.Green; } else { pnl_c_0.BackColor = Color.Red; } }));
-                            pnl_c_1.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS2)) { pnl_c_1.BackColor = Color.Green; } else { pnl_c_1.BackColor = Color.Red; } }));
-                            pnl_c_2.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS3)) { pnl_c_2.BackColor = Color.Green; } else { pnl_c_2.BackColor = Color.Red; } }));
-                            pnl_c_3.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS4)) { pnl_c_3.BackColor = Color.Green; } else { pnl_c_3.BackColor = Color.Red; } }));
-                            pnl_c_4.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS5)) { pnl_c_4.BackColor = Color.Green; } else { pnl_c_4.BackColor = Color.Red; } }));
-                            pnl_c_5.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS6)) { pnl_c_5.BackColor = Color.Green; } else { pnl_c_5.BackColor = Color.Red; } }));
-                            pnl_c_8.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS7)) { pnl_c_8.BackColor = Color.Green; } else { pnl_c_8.BackColor = Color.Red; } }));
-                            pnl_c_9.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS8)) { pnl_c_9.BackColor = Color.Green; } else { pnl_c_9.BackColor = Color.Red; } }));
-                            pnl_c_10.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS9)) { pnl_c_10.BackColor = Color.Green; } else { pnl_c_10.BackColor = Color.Red; } }));
-                            pnl_c_11.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS10)) { pnl_c_11.BackColor = Color.Green; } else { pnl_c_11.BackColor = Color.Red; } }));
-                            pnl_c_12.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS11)) { pnl_c_12.BackColor = Color.Green; } else { pnl_c_12.BackColor = Color.Red; } }));
+                            pnl_c_0.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.ERROR_TDC)) { pnl_c_0.BackColor = Color.Green; } else { pnl_c_0.BackColor = Color.Red; } }));
+                            pnl_c_1.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.SVS_ALARM)) { pnl_c_1.BackColor = Color.Green; } else { pnl_c_1.BackColor = Color.Red; } }));
+                            pnl_c_2.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NO_UZS)) { pnl_c_2.BackColor = Color.Green; } else { pnl_c_2.BackColor = Color.Red; } }));
+                            pnl_c_3.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.OVF_QT)) { pnl_c_3.BackColor = Color.Green; } else { pnl_c_3.BackColor = Color.Red; } }));
+                            pnl_c_4.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.OVF_QLIM_HIGH1)) { pnl_c_4.BackColor = Color.Green; } else { pnl_c_4.BackColor = Color.Red; } }));
+                            pnl_c_5.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.OVF_QLIM_LOW1)) { pnl_c_5.BackColor = Color.Green; } else { pnl_c_5.BackColor = Color.Red; } }));
+                            pnl_c_8.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT1_OBR)) { pnl_c_8.BackColor = Color.Green; } else { pnl_c_8.BackColor = Color.Red; } }));
+                            pnl_c_9.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT1_KZ)) { pnl_c_9.BackColor = Color.Green; } else { pnl_c_9.BackColor = Color.Red; } }));
+                            pnl_c_10.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT2_OBR)) { pnl_c_10.BackColor = Color.Green; } else { pnl_c_10.BackColor = Color.Red; } }));
+                            pnl_c_11.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT2_KZ)) { pnl_c_11.BackColor = Color.Green; } else { pnl_c_11.BackColor = Color.Red; } }));
+                            pnl_c_12.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.T1_MINUS_T2_LESS_dT)) { pnl_c_12.BackColor = Color.Green; } else { pnl_c_12.BackColor = Color.Red; } }));
                         }
                     }
-                    else if (VDBs[4]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[4]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         // A block with no data turns every panel gray. Gray is not green, so all
                         // eleven report flags become false.
@@ -165,7 +165,7 @@ namespace Project_PELVOMEX_monitor
                     {
                         lb_archtimevalue.Invoke(new MethodInvoker(delegate { lb_archtimevalue.Text = Utils.ConvertDateTimeFormatToString(VDBs[5]._Data); }));
                     }
-                    else if (VDBs[5]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[5]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_archtimevalue.Invoke(new MethodInvoker(delegate { lb_archtimevalue.Text = "No data"; }));
                     }
@@ -175,7 +175,7 @@ namespace Project_PELVOMEX_monitor
                     {
                         lb_archvolumeheatvalue.Invoke(new MethodInvoker(delegate { lb_archvolumeheatvalue.Text = VDBs[6]._VIF.getValueAndMeasure(VDBs[6]._Data); }));
                     }
-                    else if (VDBs[6]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[6]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_archvolumeheatvalue.Invoke(new MethodInvoker(delegate { lb_archvolumeheatvalue.Text = "No data"; }));
                     }
@@ -188,7 +188,7 @@ namespace Project_PELVOMEX_monitor
                         TimeSpan TS = new TimeSpan(0, 0, (int)BitConverter.ToUInt32(VDBs[7]._Data, 0));
                         lb_archontimevalue.Invoke(new MethodInvoker(delegate { lb_archontimevalue.Text = ((long)TS.TotalHours).ToString() + ":" + TS.ToString("mm\\:ss"); }));
                     }
-                    else if (VDBs[7]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[7]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_archontimevalue.Invoke(new MethodInvoker(delegate { lb_archontimevalue.Text = "No data"; }));
                     }
@@ -199,7 +199,7 @@ namespace Project_PELVOMEX_monitor
                         TimeSpan TS = new TimeSpan(0, 0, (int)BitConverter.ToUInt32(VDBs[8]._Data, 0));
                         lb_archworktimevalue.Invoke(new MethodInvoker(delegate { lb_archworktimevalue.Text = ((long)TS.TotalHours).ToString() + ":" + TS.ToString("mm\\:ss"); }));
                     }
-                    else if (VDBs[8]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[8]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_archworktimevalue.Invoke(new MethodInvoker(delegate { lb_archworktimevalue.Text = "No data"; }));
                     }
@@ -212,20 +212,20 @@ namespace Project_PELVOMEX_monitor
                         if (VDBs[9]._VIFEs[0]._UnitAndMultiplier == 23)
                         {
                             VzljotwMBusDevices.NS NSFlags = (VzljotwMBusDevices.NS)BitConverter.ToUInt16(VDBs[9]._Data, 0);
-                            pnl_a_0.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS1)) { pnl_a_0.BackColor = Color.Green; } else { pnl_a_0.BackColor = Color.Red; } }));
-                            pnl_a_1.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS2)) { pnl_a_1.BackColor = Color.Green; } else { pnl_a_1.BackColor = Color.Red; } }));
-                            pnl_a_2.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS3)) { pnl_a_2.BackColor = Color.Green; } else { pnl_a_2.BackColor = Color.Red; } }));
-                            pnl_a_3.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS4)) { pnl_a_3.BackColor = Color.Green; } else { pnl_a_3.BackColor = Color.Red; } }));
-                            pnl_a_4.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS5)) { pnl_a_4.BackColor = Color.Green; } else { pnl_a_4.BackColor = Color.Red; } }));
-                            pnl_a_5.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS6)) { pnl_a_5.BackColor = Color.Green; } else { pnl_a_5.BackColor = Color.Red; } }));
-                            pnl_a_8.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS7)) { pnl_a_8.BackColor = Color.Green; } else { pnl_a_8.BackColor = Color.Red; } }));
-                            pnl_a_9.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS8)) { pnl_a_9.BackColor = Color.Green; } else { pnl_a_9.BackColor = Color.Red; } }));
-                            pnl_a_10.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS9)) { pnl_a_10.BackColor = Color.Green; } else { pnl_a_10.BackColor = Color.Red; } }));
-                            pnl_a_11.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS10)) { pnl_a_11.BackColor = Color.Green; } else { pnl_a_11.BackColor = Color.Red; } }));
-                            pnl_a_12.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS11)) { pnl_a_12.BackColor = Color.Green; } else { pnl_a_12.BackColor = Color.Red; } }));
+                            pnl_a_0.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.ERROR_TDC)) { pnl_a_0.BackColor = Color.Green; } else { pnl_a_0.BackColor = Color.Red; } }));
+                            pnl_a_1.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.SVS_ALARM)) { pnl_a_1.BackColor = Color.Green; } else { pnl_a_1.BackColor = Color.Red; } }));
+                            pnl_a_2.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NO_UZS)) { pnl_a_2.BackColor = Color.Green; } else { pnl_a_2.BackColor = Color.Red; } }));
+                            pnl_a_3.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.OVF_QT)) { pnl_a_3.BackColor = Color.Green; } else { pnl_a_3.BackColor = Color.Red; } }));
+                            pnl_a_4.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.OVF_QLIM_HIGH1)) { pnl_a_4.BackColor = Color.Green; } else { pnl_a_4.BackColor = Color.Red; } }));
+                            pnl_a_5.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.OVF_QLIM_LOW1)) { pnl_a_5.BackColor = Color.Green; } else { pnl_a_5.BackColor = Color.Red; } }));
+                            pnl_a_8.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT1_OBR)) { pnl_a_8.BackColor = Color.Green; } else { pnl_a_8.BackColor = Color.Red; } }));
+                            pnl_a_9.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT1_KZ)) { pnl_a_9.BackColor = Color.Green; } else { pnl_a_9.BackColor = Color.Red; } }));
+                            pnl_a_10.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT2_OBR)) { pnl_a_10.BackColor = Color.Green; } else { pnl_a_10.BackColor = Color.Red; } }));
+                            pnl_a_11.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.PT2_KZ)) { pnl_a_11.BackColor = Color.Green; } else { pnl_a_11.BackColor = Color.Red; } }));
+                            pnl_a_12.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.T1_MINUS_T2_LESS_dT)) { pnl_a_12.BackColor = Color.Green; } else { pnl_a_12.BackColor = Color.Red; } }));
                         }
                     }
-                    else if (VDBs[9]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[9]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         pnl_a_0.Invoke(new MethodInvoker(delegate { pnl_a_0.BackColor = Color.Gray; }));
                         pnl_a_1.Invoke(new MethodInvoker(delegate { pnl_a_1.BackColor = Color.Gray; }));
@@ -278,7 +278,7 @@ namespace Project_PELVOMEX_monitor
                     {
                         lb_currvolumevalue_t.Invoke(new MethodInvoker(delegate { lb_currvolumevalue_t.Text = VDBs[0]._VIF.getValueAndMeasure(VDBs[0]._Data); }));
                     }
-                    else if (VDBs[0]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[0]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currvolumevalue_t.Invoke(new MethodInvoker(delegate { lb_currvolumevalue_t.Text = "No data"; }));
                     }
@@ -291,7 +291,7 @@ namespace Project_PELVOMEX_monitor
                         TimeSpan TS = new TimeSpan(0, 0, (int)BitConverter.ToUInt32(VDBs[1]._Data, 0));
                         lb_currontimevalue_t.Invoke(new MethodInvoker(delegate { lb_currontimevalue_t.Text = ((long)TS.TotalHours).ToString() + ":" + TS.ToString("mm\\:ss"); }));
                     }
-                    else if (VDBs[1]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[1]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currontimevalue_t.Invoke(new MethodInvoker(delegate { lb_currontimevalue_t.Text = "No data"; }));
                     }
@@ -302,7 +302,7 @@ namespace Project_PELVOMEX_monitor
                         TimeSpan TS = new TimeSpan(0, 0, (int)BitConverter.ToUInt32(VDBs[2]._Data, 0));
                         lb_currworktimevalue_t.Invoke(new MethodInvoker(delegate { lb_currworktimevalue_t.Text = ((long)TS.TotalHours).ToString() + ":" + TS.ToString("mm\\:ss"); }));
                     }
-                    else if (VDBs[2]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[2]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         lb_currworktimevalue_t.Invoke(new MethodInvoker(delegate { lb_currworktimevalue_t.Text = "No data"; }));
                     }
@@ -315,10 +315,10 @@ namespace Project_PELVOMEX_monitor
                         if (VDBs[3]._VIFEs[0]._UnitAndMultiplier == 23)
                         {
                             VzljotwMBusDevices.NS NSFlags = (VzljotwMBusDevices.NS)BitConverter.ToUInt16(VDBs[3]._Data, 0);
-                            pnl_c_1_t.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.NS1)) { pnl_c_1_t.BackColor = Color.Green; } else { pnl_c_1_t.BackColor = Color.Red; } }));
+                            pnl_c_1_t.Invoke(new MethodInvoker(delegate { if (NSFlags.HasFlag(VzljotwMBusDevices.NS.ERROR_TDC)) { pnl_c_1_t.BackColor = Color.Green; } else { pnl_c_1_t.BackColor = Color.Red; } }));
                         }
                     }
-                    else if (VDBs[3]._DIF._Length == wMBusModule.DataLengthAndCodingCode.d0)
+                    else if (VDBs[3]._DIF._Length == wMBusModule.DataLengthAndCodingCode.NoData)
                     {
                         pnl_c_1_t.Invoke(new MethodInvoker(delegate { pnl_c_1_t.BackColor = Color.Gray; }));
                     }

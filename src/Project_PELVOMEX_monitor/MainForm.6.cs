@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Project_WMBus;
-using Ini;
 using System.IO.Ports;
-using Microsoft.Office.Interop.Excel;
 
 
 namespace Project_PELVOMEX_monitor
@@ -80,6 +78,21 @@ namespace Project_PELVOMEX_monitor
 
                 CurrentData = new DataStruct(1);
                 ArchData = new DataStruct(1);
+            }
+
+            /// <summary>
+            /// The row of lv_find_meter for this reading: serial number, type, status and time of
+            /// reception, keyed by the full identifier, with the time of reception as its Tag.
+            /// </summary>
+            public ListViewItem toListViewItem()
+            {
+                ListViewItem lv_item = new ListViewItem(Ident);
+                lv_item.Name = FullIdent;
+                lv_item.SubItems.Add(DeviceName);
+                lv_item.SubItems.Add("подключен");
+                lv_item.SubItems.Add(DateTimeReceive.ToString());
+                lv_item.Tag = DateTimeReceive;
+                return lv_item;
             }
         }
 

@@ -89,5 +89,14 @@ namespace Project_WMBus
             Array.Reverse(buff_);
             return BitConverter.ToUInt32(buff_, 0);
         }
+        /// <summary>
+        /// A 6-byte date and time of type I (EN 13757-3) as "dd.MM.yyyy HH:mm:ss": second, minute,
+        /// hour, day and year (low 3 bits), month and year (high 4 bits), week.
+        /// </summary>
+        public static string ConvertDateTimeFormatToString(byte[] data)
+        {
+            int year = 2000 + (((data[4] & 0xF0) >> 1) | ((data[3] & 0xE0) >> 5));
+            return String.Format("{0:00}.{1:00}.{2:0000} {3:00}:{4:00}:{5:00}", data[3] & 0x1F, data[4] & 0x0F, year, data[2] & 0x1F, data[1] & 0x3F, data[0] & 0x3F);
+        }
     }
 }

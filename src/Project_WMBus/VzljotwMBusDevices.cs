@@ -78,13 +78,13 @@ namespace Project_WMBus
         /// </summary>
         public static List<Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>> devices = new List<Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>>
         {                                                                               //             version
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)52890,wMBusModule.DeviceTypeCode.TypeCode07,0x23,"УРСВ-011"), 
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)52890,wMBusModule.DeviceTypeCode.TypeCode04,0x23,"ТСР-К"),
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.TypeCode07,0x23,"УРСВ-311"), 
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.TypeCode04,0x23,"ТСР-К"),
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.TypeCode07,0x24,"УРСВ-011"), 
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.TypeCode04,0x25,"ТСР-К"),
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.TypeCode07,0x26,"Вертушка")
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)52890,wMBusModule.DeviceTypeCode.Water,0x23,"УРСВ-011"), 
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)52890,wMBusModule.DeviceTypeCode.Heat,0x23,"ТСР-К"),
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Water,0x23,"УРСВ-311"), 
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Heat,0x23,"ТСР-К"),
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Water,0x24,"УРСВ-011"), 
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Heat,0x25,"ТСР-К"),
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Water,0x26,"Вертушка")
         };
 
         /// <summary>

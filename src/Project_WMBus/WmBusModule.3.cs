@@ -65,6 +65,16 @@ namespace Project_WMBus
         public event GetAnswer onCmd_SendASpontaneousTelegram;
 
         public event GetAnswer onCmd_ReadData;
+
+        public event GetAnswer onCmd_GetRfAdapterAddressOfAMeter;
+        public event GetAnswer onCmd_SetRfAdapterAddressOfAMeter;
+        public event GetAnswer onCmd_GetMeterSpecificEncryptionKey;
+        public event GetAnswer onCmd_SetMeterSpecificEncryptionKey;
+        public event GetAnswer onCmd_GetListIndexOfMeterDevice;
+        public event GetAnswer onCmd_SetLongHeaderAplAddress;
+        public event GetAnswer onCmd_GetLongHeaderAplAddress;
+
+        public event GetReceiveAWholeTelegram onCmd_ReceiveAWholeTelegram;
         #endregion
     }
 }

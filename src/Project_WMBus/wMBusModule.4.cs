@@ -36,15 +36,15 @@ namespace Project_WMBus
                         StartReceiveFooter = false;
                         ReceivedData = null;
                         if (serialport.IsOpen) { serialport.DiscardInBuffer(); }
-                        else { try { serialport.Open(); } catch(Exception ex) { } }
+                        else { try { OpenPort(); } catch(Exception ex) { } }
                 }
 
                 if (serialport.IsOpen)
                 {
-                    try { if(StartReceiveFooter == false) { ReadedByteFromComPort = COMport.ReadByte(); MyDateTime = DateTime.Now; if (ReadedByteFromComPort < 0) { continue; } } }
+                    try { if(StartReceiveFooter == false) { ReadedByteFromComPort = serialport.ReadByte(); MyDateTime = DateTime.Now; if (ReadedByteFromComPort < 0) { continue; } } }
                     catch(Exception ex) { continue; }
                 } else {
-                    try{  serialport.Open(); continue; }  catch(Exception ex) { continue; }
+                    try{  OpenPort(); continue; }  catch(Exception ex) { continue; }
                 }
 
                 if (((byte)ReadedByteFromComPort == 0xA5) && (ByteStartReceive == false) && (StartReceivedHead == false) && (StartReceiveData == false) && (StartReceiveFooter == false))
@@ -302,7 +302,7 @@ namespace Project_WMBus
         {
             if ((serialport != null) && (!serialport.IsOpen))
             {
-                serialport.Open();
+                OpenPort();
             }
 
         }

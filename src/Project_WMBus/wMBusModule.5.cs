@@ -10,12 +10,6 @@ namespace Project_WMBus
 	/// </summary>
 	public partial class wMBusModule
 	{
-		/// <summary>
-		/// Serial port for present wmbus modul
-		/// </summary>
-		private SerialPort serialport;
-
-
 		//Private methods
 		#region Private methods
 		/// <summary>
