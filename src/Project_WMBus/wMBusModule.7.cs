@@ -11,8 +11,8 @@ namespace Project_WMBus
         #endregion
 
         /// <summary>
-        /// Sets up the serial port of the module (the first of the given names) and starts the
-        /// thread that reads it. The port is opened by Connect or by the reading thread.
+        /// Sets up and opens the serial port of the module (the first of the given names) and
+        /// starts the thread that reads it; a port that cannot be opened throws here.
         /// </summary>
         public wMBusModule(string[] portNames)
         {
@@ -20,6 +20,7 @@ namespace Project_WMBus
             // The reading thread must see BreakThread even when no byte comes.
             serialport.ReadTimeout = 100;
             serialport.WriteTimeout = 1000;
+            OpenPort();
 
             ReadBufferThread = new Thread(AlwaysReadCOMBuffer);
             ReadBufferThread.IsBackground = true;
