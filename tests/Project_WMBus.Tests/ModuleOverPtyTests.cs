@@ -167,6 +167,19 @@ namespace Project_WMBus.Tests
         }
 
         [Fact]
+        public void CommandsWithWrongParameterLengthsAreRefusedUnsent()
+        {
+            using (StubModule stub = StubModule.Start())
+            using (wMBusModule module = Open(stub))
+            {
+                Assert.False(module.Cmd_AddMeterDevice(new byte[7]));
+                Assert.False(module.Cmd_RemoveMeterDevice(new byte[3]));
+                Assert.False(module.Cmd_SetMeterSpecificEncryptionKey(new byte[2], new byte[15]));
+                Assert.True(module.Cmd_RemoveMeterDevice(new byte[2]));
+            }
+        }
+
+        [Fact]
         public void DisposeFreesThePort()
         {
             using (StubModule stub = StubModule.Start())
