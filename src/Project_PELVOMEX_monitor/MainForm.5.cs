@@ -976,8 +976,8 @@ namespace Project_PELVOMEX_monitor
 			this.tabPage3.Controls.Add(this.lb_signal_q);
 			this.tabPage3.Controls.Add(this.lb_identificator_meter_value);
 			this.tabPage3.Controls.Add(this.lb_identificator_meter);
-			this.tabPage3.Controls.Add(this.gb_currvalues);
 			this.tabPage3.Controls.Add(this.gb_currvalues_turntable);
+			this.tabPage3.Controls.Add(this.gb_currvalues);
 			this.tabPage3.Controls.Add(this.gb_archvalues);
 			this.tabPage3.Location = new System.Drawing.Point(4, 22);
 			this.tabPage3.Name = "tabPage3";

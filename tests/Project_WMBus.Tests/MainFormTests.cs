@@ -258,7 +258,8 @@ namespace Project_WMBus.Tests
                 ui.ShowReadings();
                 ui.AddMeter(Turntable);
                 Assert.True(ui.WaitFor(() => ui.Get<Label>("lb_currvolumevalue_t").Text == "5.432 м³"), ui.Log);
-                Assert.True(ui.Get<GroupBox>("gb_currvalues_turntable").Visible);
+                GroupBox turntable = ui.Get<GroupBox>("gb_currvalues_turntable");
+                Assert.Same(turntable, ui.Get<TabPage>("tabPage3").GetChildAtPoint(turntable.Location + new Size(10, 10)));
                 Assert.Equal("Last report", ui.Get<GroupBox>("gb_currvalues").Text);
                 Assert.Equal(Color.Red, ui.Get<Panel>("pnl_c_1_t").BackColor);
             }
