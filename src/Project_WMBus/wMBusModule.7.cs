@@ -34,7 +34,7 @@ namespace Project_WMBus
         public void Dispose()
         {
             BreakThread = true;
-            if (ReadBufferThread != null && ReadBufferThread != Thread.CurrentThread)
+            if (ReadBufferThread != Thread.CurrentThread)
             {
                 ReadBufferThread.Join(1000);
             }

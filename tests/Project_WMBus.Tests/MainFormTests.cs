@@ -20,9 +20,9 @@ namespace Project_WMBus.Tests
         private const string Turntable = "5B4C000123452607";
         private const string AddAnswer = "Ответ на [Добавить измеритель с идентификатором (и ключом шифрования)]: [Выполнено]";
 
-        private static object PortOf(wMBusModule module)
+        private static System.IO.Ports.SerialPort PortOf(wMBusModule module)
         {
-            return typeof(wMBusModule).GetField("serialport", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(module);
+            return (System.IO.Ports.SerialPort)typeof(wMBusModule).GetField("serialport", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(module);
         }
 
         [Fact]
@@ -54,12 +54,12 @@ namespace Project_WMBus.Tests
                 Assert.Equal(Color.Gray, ui.Get<Panel>("pnl_connection").BackColor);
                 Assert.Equal(Color.Gray, ui.Get<Panel>("pnl_connection_stick").BackColor);
                 Assert.True(ui.Get<Button>("bt_create_wmb_obj").Enabled && ui.Get<ComboBox>("cb_coms").Enabled && ui.Get<Button>("bt_refresh_coms").Enabled);
-                Assert.False(((System.IO.Ports.SerialPort)PortOf(module)).IsOpen);
+                Assert.False(PortOf(module).IsOpen);
 
                 ui.Connect(stub);
                 module = ui.Get<wMBusModule>("wMBusMod");
                 ui.Form.Close();
-                Assert.False(((System.IO.Ports.SerialPort)PortOf(module)).IsOpen);
+                Assert.False(PortOf(module).IsOpen);
             }
         }
 
