@@ -45,11 +45,11 @@ namespace Project_PELVOMEX_monitor
                 // therefore holds the DeviceName from the previous answer, not this one.
                 SaveDataToXML(CurrentReport);
 
-                gb_curr_ns_add.Invoke((MethodInvoker)delegate()
+                this.Invoke((MethodInvoker)delegate()
                 {
                     gb_curr_ns_add.Visible = (IdentStruct._Type == wMBusModule.DeviceTypeCode.Heat);
                 });
-                gb_arch_ns_add.Invoke((MethodInvoker)delegate()
+                this.Invoke((MethodInvoker)delegate()
                 {
                     gb_arch_ns_add.Visible = (IdentStruct._Type == wMBusModule.DeviceTypeCode.Heat);
                 });

@@ -41,7 +41,7 @@ namespace Project_PELVOMEX_monitor
                 {
                     gb_currvalues.Invoke(new MethodInvoker(delegate { gb_currvalues.Text = "Current values"; }));
                     gb_archvalues.Invoke(new MethodInvoker(delegate { gb_archvalues.Text = "Archive values"; }));
-                    gb_currvalues_turntable.Invoke(new MethodInvoker(delegate { gb_currvalues_turntable.Visible = false; }));
+                    this.Invoke(new MethodInvoker(delegate { gb_currvalues_turntable.Visible = false; }));
 
                     // The receive time is the local clock when the answer is parsed, not a time
                     // sent by the meter.
@@ -269,7 +269,7 @@ namespace Project_PELVOMEX_monitor
                     // panel is shown.
                     gb_currvalues.Invoke(new MethodInvoker(delegate { gb_currvalues.Text = "Last report"; }));
                     gb_archvalues.Invoke(new MethodInvoker(delegate { gb_archvalues.Text = "Last error"; }));
-                    gb_currvalues_turntable.Invoke(new MethodInvoker(delegate { gb_currvalues_turntable.Visible = true; }));
+                    this.Invoke(new MethodInvoker(delegate { gb_currvalues_turntable.Visible = true; }));
 
                     CurrentReport.DateTimeReceive = DateTime.Now;
                     #region блок текущих данных

@@ -266,6 +266,31 @@ namespace Project_WMBus.Tests
         }
 
         [Fact]
+        public void ReadingsGoOnAfterReconnectOnceBoxesWereShownFromTheReaderThread()
+        {
+            using (var stub = StubModule.Start(intervalSeconds: 1))
+            using (var ui = new FormDriver())
+            {
+                // The heat panels are hidden by a water reading before "Показания" has windows,
+                // then shown by a heat reading; the 4-block box is shown by a Вертушка reading.
+                ui.Connect(stub);
+                ui.AddMeter(Water);
+                Assert.True(ui.WaitFor(() => ui.Get<Label>("lb_currvolumeheatvalue").Text == "123.456 м³"), ui.Log);
+                ui.ShowReadings();
+                ui.AddMeter(Heat);
+                Assert.True(ui.WaitFor(() => ui.Get<GroupBox>("gb_curr_ns_add").Visible), ui.Log);
+                ui.AddMeter(Turntable);
+                Assert.True(ui.WaitFor(() => ui.Get<Label>("lb_currvolumevalue_t").Text == "5.432 м³"), ui.Log);
+
+                ui.Press("Bt_destroy_wmb_objClick");
+                ui.Connect(stub);
+                ListView rows = ui.Get<ListView>("lv_find_meter");
+                int before = rows.Items.Count;
+                Assert.True(ui.WaitFor(() => rows.Items.Count >= before + 6), ui.Log + "\n" + stub.Output);
+            }
+        }
+
+        [Fact]
         public void BufferOverflowMakesTheFormCleanLostTelegrams()
         {
             using (var stub = StubModule.Start(intervalSeconds: 1, overflow: 0))
