@@ -1,5 +1,5 @@
-// Stand-in for the wM-Bus receiver module: its state (module key, list of registered meters,
-// telegrams received and not yet read), its answers to the program's commands and its radio.
+// Stand-in for the wM-Bus receiver module: its state (configuration with the module key, list of
+// registered meters, telegrams received and not yet read), its answers to the program's commands and its radio.
 // Project_WMBus is used in the module's role: its receive loop parses the program's command
 // frames (a command's parameters end up in _Data) and its Cmd_ methods build the answers.
 using System;
@@ -8,6 +8,7 @@ using System.Reflection;
 using Project_WMBus;
 using Command = Project_WMBus.wMBusModule.Command;
 using ConfirmationCode = Project_WMBus.wMBusModule.ConfirmationCode;
+using ConfigurationCode = Project_WMBus.wMBusModule.ConfigurationCode;
 using Frame = Project_WMBus.wMBusModule.Confirmation_LocalDataStruct;
 
 namespace WmBusModuleStub
@@ -42,7 +43,14 @@ namespace WmBusModuleStub
         private readonly int overflow;
         private readonly List<Registered> meters = new List<Registered>();
         private readonly List<Telegram> unread = new List<Telegram>();
-        private byte[] key = new byte[16];
+        // The configuration by code: the module key (zero at start) and what SetConfiguration
+        // stored; the two versions are the stand-in's own and read-only.
+        private readonly Dictionary<ConfigurationCode, byte[]> configuration = new Dictionary<ConfigurationCode, byte[]>
+        {
+            { ConfigurationCode.EncryptionKey, new byte[16] },
+            { ConfigurationCode.ProtocolStackVersion, new byte[] { 0x01, 0x32 } },
+            { ConfigurationCode.ProductVersion, new byte[] { 0x02, 0x14 } }
+        };
         private byte lastTelegramId;
 
         public Module(string portName, List<HeardMeter> heard, int listSize, int overflow)
@@ -89,6 +97,10 @@ namespace WmBusModuleStub
                     case Command.Ping:
                         answer = Confirm(command, ConfirmationCode.OK);
                         break;
+                    case Command.GetStatus:
+                        // APL_STATUS_CONNECTED while a meter is in the list.
+                        answer = Reply(command, new[] { meters.Count > 0 ? StatusConnected : (byte)0 });
+                        break;
                     case Command.Reset:
                         // The list and the keys are kept, as in the module's flash; what was
                         // received and not read is lost.
@@ -127,6 +139,18 @@ namespace WmBusModuleStub
                 }
                 Console.WriteLine("{0:HH:mm:ss} {1} [{2}] -> {3}", DateTime.Now, command, BitConverter.ToString(data), answer);
             }
+            // In the module's role the library goes on to dispatch the command as if it were an
+            // answer, and for a version code it would decode the empty value with GetVersion and
+            // throw on its reader thread. With the code cleared its dispatch ends in the OTHER case.
+            if (command == Command.GetConfiguration && data.Length > 0 && ReadOnly((ConfigurationCode)data[0]))
+            {
+                data[0] = 0;
+            }
+        }
+
+        private static bool ReadOnly(ConfigurationCode code)
+        {
+            return code == ConfigurationCode.ProtocolStackVersion || code == ConfigurationCode.ProductVersion;
         }
 
         private string Configuration(Command command, byte[] data)
@@ -134,22 +158,24 @@ namespace WmBusModuleStub
             // The answer always echoes the configuration code: the program's library reads it
             // from the answer to choose the event.
             byte[] code = { data.Length > 0 ? data[0] : (byte)0 };
-            if (code[0] != (byte)wMBusModule.ConfigurationCode.EncryptionKey)
-            {
-                return Confirm(command, ConfirmationCode.WrongParameter, code);
-            }
+            ConfigurationCode name = (ConfigurationCode)code[0];
+            byte[] value;
             if (command == Command.GetConfiguration)
             {
-                byte[] answer = new byte[1 + key.Length];
+                if (!configuration.TryGetValue(name, out value))
+                {
+                    return Confirm(command, ConfirmationCode.WrongParameter, code);
+                }
+                byte[] answer = new byte[1 + value.Length];
                 answer[0] = code[0];
-                key.CopyTo(answer, 1);
+                value.CopyTo(answer, 1);
                 return Reply(command, answer);
             }
-            if (data.Length != 1 + 16)
+            if (data.Length == 0 || ReadOnly(name) || (name == ConfigurationCode.EncryptionKey && data.Length != 1 + 16))
             {
                 return Confirm(command, ConfirmationCode.WrongParameter, code);
             }
-            key = Slice(data, 1, 16);
+            configuration[name] = Slice(data, 1, data.Length - 1);
             return Confirm(command, ConfirmationCode.OK, code);
         }
 

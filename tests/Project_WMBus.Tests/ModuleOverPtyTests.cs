@@ -152,6 +152,37 @@ namespace Project_WMBus.Tests
         }
 
         [Fact]
+        public void StatusVersionAndConfigurationAreAnswered()
+        {
+            using (StubModule stub = StubModule.Start())
+            using (wMBusModule module = Open(stub))
+            {
+                BlockingCollection<wMBusModule.Status> statuses = new BlockingCollection<wMBusModule.Status>();
+                BlockingCollection<string> versions = new BlockingCollection<string>();
+                BlockingCollection<Frame> written = new BlockingCollection<Frame>();
+                BlockingCollection<wMBusModule.ConfigurationStruct> modes = new BlockingCollection<wMBusModule.ConfigurationStruct>();
+                module.onCmd_GetStatus += (frame, status) => statuses.Add(status);
+                module.onCmd_GetConfig_ProductVersion += (config, version, text) => versions.Add(text);
+                module.onCmd_SetConfig_MBusMode += written.Add;
+                module.onCmd_GetConfig_MBusMode += (frame, config) => modes.Add(config);
+
+                module.Cmd_GetStatus();
+                Assert.False(Take(statuses)._APL_STATUS_CONNECTED);
+                AddMeter(module, WaterMeter);
+                module.Cmd_GetStatus();
+                Assert.True(Take(statuses)._APL_STATUS_CONNECTED);
+
+                module.Cmd_GetConfiguration(wMBusModule.ConfigurationCode.ProductVersion);
+                Assert.Equal("1.4.2", Take(versions));
+
+                module.Cmd_SetConfiguration(wMBusModule.ConfigurationCode.MBusMode, new byte[] { 0x01 });
+                Assert.Equal((byte)wMBusModule.ConfirmationCode.OK, Take(written)._ConfirmCode);
+                module.Cmd_GetConfiguration(wMBusModule.ConfigurationCode.MBusMode);
+                Assert.Equal(new byte[] { 0x01 }, Take(modes)._ConfData);
+            }
+        }
+
+        [Fact]
         public void UnknownMeterIdIsAnError()
         {
             using (StubModule stub = StubModule.Start())
