@@ -1,5 +1,6 @@
 // Stand-in for the wM-Bus receiver module: its state (configuration with the module key, list of
-// registered meters, telegrams received and not yet read), its answers to the program's commands and its radio.
+// registered meters, telegrams received and not yet read), its answers to the program's commands
+// and its radio.
 // Project_WMBus is used in the module's role: its receive loop parses the program's command
 // frames (a command's parameters end up in _Data) and its Cmd_ methods build the answers.
 using System;
