@@ -41,8 +41,8 @@ namespace Project_PELVOMEX_monitor
                 // so the value is already current here.
                 CurrentReport.Ident = lb_identificator_meter_value.Text;
                 CurrentReport.FullIdent = Utils.ConvertByteArrayToHexString(IdentStruct._Identificator.ToArray());
-                // The report is saved before the device name is looked up below. The saved file
-                // therefore holds the DeviceName from the previous answer, not this one.
+                // The report is saved before the device name is looked up below. The saved record
+                // holds the time, the full identifier and the raw data, not the DeviceName.
                 SaveDataToXML(CurrentReport);
 
                 this.Invoke((MethodInvoker)delegate()

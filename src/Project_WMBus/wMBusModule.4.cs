@@ -160,6 +160,7 @@ namespace Project_WMBus
 
                             case Command.GetConfiguration:
                                 OnGetConfigurationReceived(GetConfirmation_LocalDataStruct);
+                                if (GetConfirmation_LocalDataStruct._Data == null) { break; }
 
                                 ConfigurationStruct XP = GetConfigurationStruct(GetConfirmation_LocalDataStruct._Data);
 
@@ -229,7 +230,7 @@ namespace Project_WMBus
                                 break;
                             case Command.Ping: OnPingReceived(GetConfirmation_LocalDataStruct); break;
                             case Command.PowerDownOnIdle: OnPowerDownOnIdleReceived(GetConfirmation_LocalDataStruct); break;
-                            case Command.GetStatus: OnGetStatusReceived(GetConfirmation_LocalDataStruct, FillStatusStruct(GetConfirmation_LocalDataStruct._Data[0])); break;
+                            case Command.GetStatus: OnGetStatusReceived(GetConfirmation_LocalDataStruct, (GetConfirmation_LocalDataStruct._Data != null) ? FillStatusStruct(GetConfirmation_LocalDataStruct._Data[0]) : new Status()); break;
                             case Command.MemorySynchronization: OnMemorySynchronizationReceived(GetConfirmation_LocalDataStruct); break;
                             case Command.CleanUpLostTelegrams: OnCleanUpLostTelegramsReceived(GetConfirmation_LocalDataStruct); break;
                             case Command.ManufacturerSpecificProtocol: OnManufacturerSpecificProtocolReceived(GetConfirmation_LocalDataStruct); break;
@@ -367,11 +368,11 @@ namespace Project_WMBus
             TempTelegramFlagsStruct._FlagsRAW = data;
             TempTelegramFlagsStruct._FlowControl = (((data >> 0) & 0x01) == 0x01) ? true : false;
             TempTelegramFlagsStruct._AccessDemand = (((data >> 1) & 0x01) == 0x01) ? true : false;
-            TempTelegramFlagsStruct._Signature = (SignatureCode)(byte)(((data >> 2) & 0x11));
+            TempTelegramFlagsStruct._Signature = (SignatureCode)(byte)(((data >> 2) & 0x03));
             TempTelegramFlagsStruct._SignatureStr = TempTelegramFlagsStruct._Signature.ToStringXTranslate();
             TempTelegramFlagsStruct._Bidirectional = (((data >> 4) & 0x01) == 0x01) ? true : false;
             TempTelegramFlagsStruct._AlwaysOn = (((data >> 4) & 0x01) == 0x01) ? true : false;
-            TempTelegramFlagsStruct._HopeCounter = (byte)(((data >> 5) & 0x11));
+            TempTelegramFlagsStruct._HopeCounter = (byte)(((data >> 5) & 0x03));
             return TempTelegramFlagsStruct;
         }
         public static TelegramStruct FillTelegramStruct(Byte[] data)

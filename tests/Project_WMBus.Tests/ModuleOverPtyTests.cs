@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using Xunit;
 using Frame = Project_WMBus.wMBusModule.Confirmation_LocalDataStruct;
 
@@ -179,6 +181,34 @@ namespace Project_WMBus.Tests
                 Assert.Equal((byte)wMBusModule.ConfirmationCode.OK, Take(written)._ConfirmCode);
                 module.Cmd_GetConfiguration(wMBusModule.ConfigurationCode.MBusMode);
                 Assert.Equal(new byte[] { 0x01 }, Take(modes)._ConfData);
+            }
+        }
+
+        [Fact]
+        public void RefusalsWithoutDataKeepTheReaderRunning()
+        {
+            using (StubModule stub = StubModule.Start())
+            using (wMBusModule module = Open(stub))
+            {
+                BlockingCollection<wMBusModule.Status> statuses = new BlockingCollection<wMBusModule.Status>();
+                BlockingCollection<Frame> configs = new BlockingCollection<Frame>();
+                BlockingCollection<Frame> pings = new BlockingCollection<Frame>();
+                module.onCmd_GetStatus += (frame, status) => statuses.Add(status);
+                module.onCmd_GetConfiguration += configs.Add;
+                module.onCmd_Ping += pings.Add;
+
+                // Confirmations "wrong parameter" of GetStatus and GetConfiguration with no data,
+                // sent from the module's end of the link.
+                using (FileStream link = new FileStream(stub.ModulePort, FileMode.Open, FileAccess.Write))
+                {
+                    byte[] frames = ReferenceCrc.Frame(0x00, 0x02, 0x20).Concat(ReferenceCrc.Frame(0x00, 0x02, 0x06)).ToArray();
+                    link.Write(frames, 0, frames.Length);
+                }
+                Assert.Equal(0, Take(statuses)._StatusRAW);
+                Assert.Equal((byte)wMBusModule.ConfirmationCode.WrongParameter, Take(configs)._ConfirmCode);
+
+                module.Cmd_Ping();
+                Assert.Equal((byte)wMBusModule.ConfirmationCode.OK, Take(pings)._ConfirmCode);
             }
         }
 

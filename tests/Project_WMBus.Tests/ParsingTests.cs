@@ -66,6 +66,19 @@ namespace Project_WMBus.Tests
         }
 
         [Fact]
+        public void FlagsWordIsSplitIntoItsFields()
+        {
+            // Bits 0 and 1 set, signature (bits 2-3) 00, bidirectional (bit 4) clear, hop counter (bits 5-6) 10.
+            wMBusModule.TelegramFlagsStruct f = wMBusModule.FillTelegramFlagsStruct(0x0043);
+
+            Assert.True(f._FlowControl);
+            Assert.True(f._AccessDemand);
+            Assert.Equal(wMBusModule.SignatureCode.NoSignature, f._Signature);
+            Assert.False(f._Bidirectional);
+            Assert.Equal(2, f._HopeCounter);
+        }
+
+        [Fact]
         public void IdentificatorIsSplitIntoItsFields()
         {
             byte[] address = { 0x5B, 0x4C, 0x78, 0x56, 0x34, 0x12, 0x23, 0x07 };
