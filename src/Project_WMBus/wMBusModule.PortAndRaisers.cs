@@ -7,7 +7,26 @@ namespace Project_WMBus
     public partial class wMBusModule : IDisposable
     {
         #region Backing fields of the custom events
-        private GetAnswer aa, ab, ac, ad, ae, af, ag, ah, ai, aj, ak, al, am, an, ao, ap, aq, ar, at, au, av;
+        private GetAnswer errorCRC, unknownAnswer,
+            cmd_Confirmation,
+            cmd_RF_DATA,
+            cmd_LOCAL_DATA,
+            cmd_SetConfiguration,
+            cmd_SetConfig_Unknown,
+            cmd_SetConfig_MBusMode,
+            cmd_SetConfig_MBusDevice,
+            cmd_SetConfig_RFPower,
+            cmd_SetConfig_PrimaryAddress,
+            cmd_SetConfig_PeriodicalInterval,
+            cmd_SetConfig_EncryptionKey,
+            cmd_SetConfig_SystemTime,
+            cmd_SetConfig_SetsTheDeviceToInstallationMode,
+            cmd_SetConfig_SetsTheFlagThatTheMeterIsConnected,
+            cmd_SetConfig_SetsTheAddressOfTheConnectedData,
+            cmd_SetConfig_SetsTheChannel,
+            cmd_SetConfig_ConfigureTheTransceiverCarrierFrequencyOffset,
+            cmd_SetConfig_EnterTheHardwareTestMode,
+            cmd_SetConfig_SetGetTheCurrentTestMode;
         #endregion
 
         /// <summary>
@@ -65,28 +84,28 @@ namespace Project_WMBus
         }
 
         #region Raising the answer events
-        private void OnConfirmationReceived(Confirmation_LocalDataStruct Data) { if (ac != null) ac(Data); }
-        private void OnRF_DATA_Received(Confirmation_LocalDataStruct Data) { if (ad != null) ad(Data); }
-        private void OnLOCAL_DATA_Received(Confirmation_LocalDataStruct Data) { if (ae != null) ae(Data); }
-        private void OnSetConfigurationReceived(Confirmation_LocalDataStruct Data) { if (af != null) af(Data); }
-        private void OnSetConfigurationReceived_M_Bus_Mode(Confirmation_LocalDataStruct Data) { if (ah != null) ah(Data); }
-        private void OnSetConfigurationReceived_M_Bus_Device(Confirmation_LocalDataStruct Data) { if (ai != null) ai(Data); }
-        private void OnSetConfigurationReceived_RF_Power(Confirmation_LocalDataStruct Data) { if (aj != null) aj(Data); }
-        private void OnSetConfigurationReceived_PrimaryAddress(Confirmation_LocalDataStruct Data) { if (ak != null) ak(Data); }
-        private void OnSetConfigurationReceived_PeriodicalInterval(Confirmation_LocalDataStruct Data) { if (al != null) al(Data); }
-        private void OnSetConfigurationReceived_EncryptionKey(Confirmation_LocalDataStruct Data) { if (am != null) am(Data); }
-        private void OnSetConfigurationReceived_SystemTime(Confirmation_LocalDataStruct Data) { if (an != null) an(Data); }
-        private void OnSetConfigurationReceived_SetsTheDeviceToInstallationMode(Confirmation_LocalDataStruct Data) { if (ao != null) ao(Data); }
-        private void OnSetConfigurationReceived_SetsTheFlagThatTheMeterIsConnected(Confirmation_LocalDataStruct Data) { if (ap != null) ap(Data); }
-        private void OnSetConfigurationReceived_SetsTheAddressOfTheConnectedData(Confirmation_LocalDataStruct Data) { if (aq != null) aq(Data); }
-        private void OnSetConfigurationReceived_SetsTheChannel(Confirmation_LocalDataStruct Data) { if (ar != null) ar(Data); }
-        private void OnSetConfigurationReceived_ConfigureTheTransceiverCarrierFrequencyOffset(Confirmation_LocalDataStruct Data) { if (at != null) at(Data); }
-        private void OnSetConfigurationReceived_EnterTheHardwareTestMode(Confirmation_LocalDataStruct Data) { if (au != null) au(Data); }
-        private void OnSetConfigurationReceived_SetGetTheCurrentTestMode(Confirmation_LocalDataStruct Data) { if (av != null) av(Data); }
+        private void OnConfirmationReceived(Confirmation_LocalDataStruct Data) { if (cmd_Confirmation != null) cmd_Confirmation(Data); }
+        private void OnRF_DATA_Received(Confirmation_LocalDataStruct Data) { if (cmd_RF_DATA != null) cmd_RF_DATA(Data); }
+        private void OnLOCAL_DATA_Received(Confirmation_LocalDataStruct Data) { if (cmd_LOCAL_DATA != null) cmd_LOCAL_DATA(Data); }
+        private void OnSetConfigurationReceived(Confirmation_LocalDataStruct Data) { if (cmd_SetConfiguration != null) cmd_SetConfiguration(Data); }
+        private void OnSetConfigurationReceived_M_Bus_Mode(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_MBusMode != null) cmd_SetConfig_MBusMode(Data); }
+        private void OnSetConfigurationReceived_M_Bus_Device(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_MBusDevice != null) cmd_SetConfig_MBusDevice(Data); }
+        private void OnSetConfigurationReceived_RF_Power(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_RFPower != null) cmd_SetConfig_RFPower(Data); }
+        private void OnSetConfigurationReceived_PrimaryAddress(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_PrimaryAddress != null) cmd_SetConfig_PrimaryAddress(Data); }
+        private void OnSetConfigurationReceived_PeriodicalInterval(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_PeriodicalInterval != null) cmd_SetConfig_PeriodicalInterval(Data); }
+        private void OnSetConfigurationReceived_EncryptionKey(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_EncryptionKey != null) cmd_SetConfig_EncryptionKey(Data); }
+        private void OnSetConfigurationReceived_SystemTime(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_SystemTime != null) cmd_SetConfig_SystemTime(Data); }
+        private void OnSetConfigurationReceived_SetsTheDeviceToInstallationMode(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_SetsTheDeviceToInstallationMode != null) cmd_SetConfig_SetsTheDeviceToInstallationMode(Data); }
+        private void OnSetConfigurationReceived_SetsTheFlagThatTheMeterIsConnected(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_SetsTheFlagThatTheMeterIsConnected != null) cmd_SetConfig_SetsTheFlagThatTheMeterIsConnected(Data); }
+        private void OnSetConfigurationReceived_SetsTheAddressOfTheConnectedData(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_SetsTheAddressOfTheConnectedData != null) cmd_SetConfig_SetsTheAddressOfTheConnectedData(Data); }
+        private void OnSetConfigurationReceived_SetsTheChannel(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_SetsTheChannel != null) cmd_SetConfig_SetsTheChannel(Data); }
+        private void OnSetConfigurationReceived_ConfigureTheTransceiverCarrierFrequencyOffset(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_ConfigureTheTransceiverCarrierFrequencyOffset != null) cmd_SetConfig_ConfigureTheTransceiverCarrierFrequencyOffset(Data); }
+        private void OnSetConfigurationReceived_EnterTheHardwareTestMode(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_EnterTheHardwareTestMode != null) cmd_SetConfig_EnterTheHardwareTestMode(Data); }
+        private void OnSetConfigurationReceived_SetGetTheCurrentTestMode(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_SetGetTheCurrentTestMode != null) cmd_SetConfig_SetGetTheCurrentTestMode(Data); }
         private void OnSetConfigurationReceived_SetsTheTimerCounterRegister(Confirmation_LocalDataStruct Data) { if (onCmd_SetConfig_SetsTheTimerCounterRegister != null) onCmd_SetConfig_SetsTheTimerCounterRegister(Data); }
         private void OnSetConfigurationReceived_AddsOffsetToTheTimerCounter(Confirmation_LocalDataStruct Data) { if (onCmd_SetConfig_AddsOffsetToTheTimerCounter != null) onCmd_SetConfig_AddsOffsetToTheTimerCounter(Data); }
         private void OnSetConfigurationReceived_FlashErase(Confirmation_LocalDataStruct Data) { if (onCmd_SetConfig_FlashErase != null) onCmd_SetConfig_FlashErase(Data); }
-        private void OnSetConfigurationReceived_OTHER(Confirmation_LocalDataStruct Data) { if (ag != null) ag(Data); }
+        private void OnSetConfigurationReceived_OTHER(Confirmation_LocalDataStruct Data) { if (cmd_SetConfig_Unknown != null) cmd_SetConfig_Unknown(Data); }
         private void OnGetConfigurationReceived(Confirmation_LocalDataStruct Data) { if (onCmd_GetConfiguration != null) onCmd_GetConfiguration(Data); }
         private void OnGetConfigurationReceived_M_Bus_Mode(Confirmation_LocalDataStruct Data, ConfigurationStruct ConfigData) { if (onCmd_GetConfig_MBusMode != null) onCmd_GetConfig_MBusMode(Data, ConfigData); }
         private void OnGetConfigurationReceived_M_Bus_Device(Confirmation_LocalDataStruct Data, ConfigurationStruct ConfigData) { if (onCmd_GetConfig_MBusDevice != null) onCmd_GetConfig_MBusDevice(Data, ConfigData); }
@@ -152,8 +171,8 @@ namespace Project_WMBus
         private void OnSetLongHeaderAplAddressReceived(Confirmation_LocalDataStruct Data) { if (onCmd_SetLongHeaderAplAddress != null) onCmd_SetLongHeaderAplAddress(Data); }
         private void OnGetLongHeaderAplAddressReceived(Confirmation_LocalDataStruct Data) { if (onCmd_GetLongHeaderAplAddress != null) onCmd_GetLongHeaderAplAddress(Data); }
         private void OnReceiveAWholeTelegramReceived(Confirmation_LocalDataStruct Data, VDBStruct[] VDBs) { if (onCmd_ReceiveAWholeTelegram != null) onCmd_ReceiveAWholeTelegram(Data, VDBs); }
-        private void OnBroadCastReceived(Confirmation_LocalDataStruct Data) { if (ab != null) ab(Data); }
-        private void OnERROR_CRC(Confirmation_LocalDataStruct Data) { if (aa != null) aa(Data); }
+        private void OnBroadCastReceived(Confirmation_LocalDataStruct Data) { if (unknownAnswer != null) unknownAnswer(Data); }
+        private void OnERROR_CRC(Confirmation_LocalDataStruct Data) { if (errorCRC != null) errorCRC(Data); }
         #endregion
     }
 }

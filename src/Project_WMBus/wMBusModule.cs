@@ -233,11 +233,11 @@ namespace Project_WMBus
             // another part of this partial class. Subscribing and unsubscribing only combine or
             // remove delegates on that field; raising the event is done wherever the field is
             // invoked.
-            add { aa += value; }
+            add { errorCRC += value; }
             // Removing a handler that was never added leaves the field unchanged. Removing the
             // last handler sets the field to null, so code that invokes it must check for null
             // first.
-            remove { aa -= value; }
+            remove { errorCRC -= value; }
         }
 
         /// <summary>
@@ -248,8 +248,8 @@ namespace Project_WMBus
             // The accessors are not synchronized. If handlers are added or removed while the
             // reader thread raises the event, the combine and assign are not atomic and a handler
             // change can be lost.
-            add { ab += value; }
-            remove { ab -= value; }
+            add { unknownAnswer += value; }
+            remove { unknownAnswer -= value; }
         }
 
         #region Potvrdenie spesrávnej odpovede funkcie
@@ -261,8 +261,8 @@ namespace Project_WMBus
         /// </summary>
         public event GetAnswer onCmd_Confirmation
         {
-            add { ac += value; }
-            remove { ac -= value; }
+            add { cmd_Confirmation += value; }
+            remove { cmd_Confirmation -= value; }
         }
 
         /// <summary>
@@ -271,14 +271,14 @@ namespace Project_WMBus
         /// </summary>
         public event GetAnswer onCmd_RF_DATA
         {
-            add { ad += value; }
-            remove { ad -= value; }
+            add { cmd_RF_DATA += value; }
+            remove { cmd_RF_DATA -= value; }
         }
 
         public event GetAnswer onCmd_LOCAL_DATA
         {
-            add { ae += value; }
-            remove { ae -= value; }
+            add { cmd_LOCAL_DATA += value; }
+            remove { cmd_LOCAL_DATA -= value; }
         }
 
         /// <summary>
@@ -287,8 +287,8 @@ namespace Project_WMBus
         /// </summary>
         public event GetAnswer onCmd_SetConfiguration
         {
-            add { af += value; }
-            remove { af -= value; }
+            add { cmd_SetConfiguration += value; }
+            remove { cmd_SetConfiguration -= value; }
         }
 
         /// <summary>
@@ -296,92 +296,92 @@ namespace Project_WMBus
         /// </summary>
         public event GetAnswer onCmd_SetConfig_Unknown
         {
-            add { ag += value; }
-            remove { ag -= value; }
+            add { cmd_SetConfig_Unknown += value; }
+            remove { cmd_SetConfig_Unknown -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_MBusMode
         {
-            add { ah += value; }
-            remove { ah -= value; }
+            add { cmd_SetConfig_MBusMode += value; }
+            remove { cmd_SetConfig_MBusMode -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_MBusDevice
         {
-            add { ai += value; }
-            remove { ai -= value; }
+            add { cmd_SetConfig_MBusDevice += value; }
+            remove { cmd_SetConfig_MBusDevice -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_RFPower
         {
-            add { aj += value; }
-            remove { aj -= value; }
+            add { cmd_SetConfig_RFPower += value; }
+            remove { cmd_SetConfig_RFPower -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_PrimaryAddress
         {
-            add { ak += value; }
-            remove { ak -= value; }
+            add { cmd_SetConfig_PrimaryAddress += value; }
+            remove { cmd_SetConfig_PrimaryAddress -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_PeriodicalInterval
         {
-            add { al += value; }
-            remove { al -= value; }
+            add { cmd_SetConfig_PeriodicalInterval += value; }
+            remove { cmd_SetConfig_PeriodicalInterval -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_EncryptionKey
         {
-            add { am += value; }
-            remove { am -= value; }
+            add { cmd_SetConfig_EncryptionKey += value; }
+            remove { cmd_SetConfig_EncryptionKey -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_SystemTime
         {
-            add { an += value; }
-            remove { an -= value; }
+            add { cmd_SetConfig_SystemTime += value; }
+            remove { cmd_SetConfig_SystemTime -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_SetsTheDeviceToInstallationMode
         {
-            add { ao += value; }
-            remove { ao -= value; }
+            add { cmd_SetConfig_SetsTheDeviceToInstallationMode += value; }
+            remove { cmd_SetConfig_SetsTheDeviceToInstallationMode -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_SetsTheFlagThatTheMeterIsConnected
         {
-            add { ap += value; }
-            remove { ap -= value; }
+            add { cmd_SetConfig_SetsTheFlagThatTheMeterIsConnected += value; }
+            remove { cmd_SetConfig_SetsTheFlagThatTheMeterIsConnected -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_SetsTheAddressOfTheConnectedData
         {
-            add { aq += value; }
-            remove { aq -= value; }
+            add { cmd_SetConfig_SetsTheAddressOfTheConnectedData += value; }
+            remove { cmd_SetConfig_SetsTheAddressOfTheConnectedData -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_SetsTheChannel
         {
-            add { ar += value; }
-            remove { ar -= value; }
+            add { cmd_SetConfig_SetsTheChannel += value; }
+            remove { cmd_SetConfig_SetsTheChannel -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_ConfigureTheTransceiverCarrierFrequencyOffset
         {
-            add { at += value; }
-            remove { at -= value; }
+            add { cmd_SetConfig_ConfigureTheTransceiverCarrierFrequencyOffset += value; }
+            remove { cmd_SetConfig_ConfigureTheTransceiverCarrierFrequencyOffset -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_EnterTheHardwareTestMode
         {
-            add { au += value; }
-            remove { au -= value; }
+            add { cmd_SetConfig_EnterTheHardwareTestMode += value; }
+            remove { cmd_SetConfig_EnterTheHardwareTestMode -= value; }
         }
 
         public event GetAnswer onCmd_SetConfig_SetGetTheCurrentTestMode
         {
-            add { av += value; }
-            remove { av -= value; }
+            add { cmd_SetConfig_SetGetTheCurrentTestMode += value; }
+            remove { cmd_SetConfig_SetGetTheCurrentTestMode -= value; }
         }
         #endregion
     }
