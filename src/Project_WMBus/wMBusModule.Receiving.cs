@@ -47,7 +47,7 @@ namespace Project_WMBus
                     try{  OpenPort(); continue; }  catch(Exception ex) { continue; }
                 }
 
-                if (((byte)ReadedByteFromComPort == 0xA5) && (ByteStartReceive == false) && (StartReceivedHead == false) && (StartReceiveData == false) && (StartReceiveFooter == false))
+                if (((byte)ReadedByteFromComPort == SFD) && (ByteStartReceive == false) && (StartReceivedHead == false) && (StartReceiveData == false) && (StartReceiveFooter == false))
                 {
                     Array.Resize<Byte>(ref ReceivedData, 1);
                     ReceivedData[0] = (byte)ReadedByteFromComPort;
@@ -94,8 +94,8 @@ namespace Project_WMBus
                                 OnSetConfigurationReceived(GetConfirmation_LocalDataStruct);
                                 if ((GetConfirmation_LocalDataStruct._Data != null) && (GetConfirmation_LocalDataStruct._Data.Length == 1))
                                 {
-                                    ConfigurationCode GGG = (ConfigurationCode)GetConfirmation_LocalDataStruct._Data[0];
-                                    switch (GGG)
+                                    ConfigurationCode ConfCode = (ConfigurationCode)GetConfirmation_LocalDataStruct._Data[0];
+                                    switch (ConfCode)
                                     {
                                         case ConfigurationCode.MBusMode:
                                             OnSetConfigurationReceived_M_Bus_Mode(GetConfirmation_LocalDataStruct);
@@ -162,69 +162,69 @@ namespace Project_WMBus
                                 OnGetConfigurationReceived(GetConfirmation_LocalDataStruct);
                                 if (GetConfirmation_LocalDataStruct._Data == null) { break; }
 
-                                ConfigurationStruct XP = GetConfigurationStruct(GetConfirmation_LocalDataStruct._Data);
+                                ConfigurationStruct ConfigData = GetConfigurationStruct(GetConfirmation_LocalDataStruct._Data);
 
-                                switch (XP._ConfCode)
+                                switch (ConfigData._ConfCode)
                                 {
                                     case ConfigurationCode.MBusMode:
-                                        OnGetConfigurationReceived_M_Bus_Mode(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_M_Bus_Mode(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.MBusDevice:
-                                        OnGetConfigurationReceived_M_Bus_Device(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_M_Bus_Device(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.RFPower:
-                                        OnGetConfigurationReceived_RF_Power(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_RF_Power(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.PrimaryAddress:
-                                        OnGetConfigurationReceived_PrimaryAddress(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_PrimaryAddress(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.PeriodicalInterval:
-                                        OnGetConfigurationReceived_PeriodicalInterval(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_PeriodicalInterval(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.EncryptionKey:
-                                        OnGetConfigurationReceived_EncryptionKey(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_EncryptionKey(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SystemTime:
-                                        OnGetConfigurationReceived_SystemTime(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SystemTime(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SetsTheDeviceToInstallationMode:
-                                        OnGetConfigurationReceived_SetsTheDeviceToInstallationMode(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SetsTheDeviceToInstallationMode(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SetsTheFlagThatTheMeterIsConnected:
-                                        OnGetConfigurationReceived_SetsTheFlagThatTheMeterIsConnected(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SetsTheFlagThatTheMeterIsConnected(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SetsTheAddressOfTheConnectedData:
-                                        OnGetConfigurationReceived_SetsTheAddressOfTheConnectedData(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SetsTheAddressOfTheConnectedData(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SetsTheChannel:
-                                        OnGetConfigurationReceived_SetsTheChannel(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SetsTheChannel(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.ConfigureTheTransceiverCarrierFrequencyOffset:
-                                        OnGetConfigurationReceived_ConfigureTheTransceiverCarrierFrequencyOffset(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_ConfigureTheTransceiverCarrierFrequencyOffset(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.EnterTheHardwareTestMode:
-                                        OnGetConfigurationReceived_EnterTheHardwareTestMode(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_EnterTheHardwareTestMode(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SetGetTheCurrentTestMode:
-                                        OnGetConfigurationReceived_SetGetTheCurrentTestMode(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SetGetTheCurrentTestMode(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.SetsTheTimerCounterRegister:
-                                        OnGetConfigurationReceived_SetsTheTimerCounterRegister(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_SetsTheTimerCounterRegister(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.AddsOffsetToTheTimerCounter:
-                                        OnGetConfigurationReceived_AddsOffsetToTheTimerCounter(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_AddsOffsetToTheTimerCounter(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.ProtocolStackVersion:
-                                        OnGetConfigurationReceived_ProtocolStackVersion(XP, GetVersion(XP._ConfData), GetVersionStr(XP._ConfData));
+                                        OnGetConfigurationReceived_ProtocolStackVersion(ConfigData, GetVersion(ConfigData._ConfData), GetVersionStr(ConfigData._ConfData));
                                         break;
                                     case ConfigurationCode.FlashErase:
-                                        OnGetConfigurationReceived_FlashErase(GetConfirmation_LocalDataStruct, XP);
+                                        OnGetConfigurationReceived_FlashErase(GetConfirmation_LocalDataStruct, ConfigData);
                                         break;
                                     case ConfigurationCode.ProductVersion:
-                                        OnGetConfigurationReceived_ProductVersion(XP, GetVersion(XP._ConfData), GetVersionStr(XP._ConfData));
+                                        OnGetConfigurationReceived_ProductVersion(ConfigData, GetVersion(ConfigData._ConfData), GetVersionStr(ConfigData._ConfData));
                                         break;
                                     default:
-                                        OnGetConfigurationReceived_OTHER(GetConfirmation_LocalDataStruct, XP); break;
+                                        OnGetConfigurationReceived_OTHER(GetConfirmation_LocalDataStruct, ConfigData); break;
                                 }
 
                                 break;
@@ -239,16 +239,16 @@ namespace Project_WMBus
                             case Command.SetAlarm: OnSetAlarmReceived(GetConfirmation_LocalDataStruct); break;
                             case Command.Event_TelegramAvailable: OnEvent_TelegramAvailable(GetConfirmation_LocalDataStruct, FillTelegramStruct(GetConfirmation_LocalDataStruct._Data)); break;
                             case Command.Event_NewMeter:
-                                Byte[] Ident1 = new Byte[8];
-                                Byte NotDefRemFlags1 = 0xFF;
+                                Byte[] Ident = new Byte[8];
+                                Byte Quality = 0xFF;
 
                                 if (GetConfirmation_LocalDataStruct._Data.Length == 9)
                                 {
-                                    Array.Copy(GetConfirmation_LocalDataStruct._Data, Ident1, 8);
-                                    NotDefRemFlags1 = GetConfirmation_LocalDataStruct._Data[8];
+                                    Array.Copy(GetConfirmation_LocalDataStruct._Data, Ident, 8);
+                                    Quality = GetConfirmation_LocalDataStruct._Data[8];
                                 }
 
-                                OnEvent_NewMeter(GetConfirmation_LocalDataStruct, FillIdentificatorStruct(Ident1), NotDefRemFlags1);
+                                OnEvent_NewMeter(GetConfirmation_LocalDataStruct, FillIdentificatorStruct(Ident), Quality);
                                 break;
                             case Command.Event_ACC_DMD_received: OnEvent_ACC_DMD_received(GetConfirmation_LocalDataStruct); break;
                             case Command.Event_UserDataRequested: OnEvent_UserDataRequested(GetConfirmation_LocalDataStruct); break;
@@ -338,26 +338,26 @@ namespace Project_WMBus
         }
         public static Command ParseResponse(Byte[] data)
         {
-                Byte cmdRespose = 0;
+                Byte cmdResponse = 0;
                 if (data != null) {
 					if (data.Length > 3) {
-                    cmdRespose = data[3];
+                    cmdResponse = data[3];
 					}
                 }
                 else {
                     throw new System.ArgumentException("Параметр не может быть null", "data");
                 }
-                return (Command)cmdRespose;
+                return (Command)cmdResponse;
 
         }
         public static Status FillStatusStruct(Byte data)
         {
             wMBusModule.Status NewStatusStruct = new Status();
             NewStatusStruct._StatusRAW = data;
-            NewStatusStruct._APL_STATUS_INACTIVE = (((data >> 0) & 0x01) == 0x01) ? true : false;
-            NewStatusStruct._APL_STATUS_INSTALL = (((data >> 1) & 0x01) == 0x01) ? true : false;
-            NewStatusStruct._APL_STATUS_CONNECTED = (((data >> 2) & 0x01) == 0x01) ? true : false;
-            NewStatusStruct._APL_STATUS_BUSY = (((data >> 7) & 0x01) == 0x01) ? true : false;
+            NewStatusStruct._APL_STATUS_INACTIVE = (((data >> 0) & 0x01) == 0x01);
+            NewStatusStruct._APL_STATUS_INSTALL = (((data >> 1) & 0x01) == 0x01);
+            NewStatusStruct._APL_STATUS_CONNECTED = (((data >> 2) & 0x01) == 0x01);
+            NewStatusStruct._APL_STATUS_BUSY = (((data >> 7) & 0x01) == 0x01);
 
             return NewStatusStruct;
         }
@@ -366,56 +366,56 @@ namespace Project_WMBus
         {
             TelegramFlagsStruct TempTelegramFlagsStruct = new TelegramFlagsStruct();
             TempTelegramFlagsStruct._FlagsRAW = data;
-            TempTelegramFlagsStruct._FlowControl = (((data >> 0) & 0x01) == 0x01) ? true : false;
-            TempTelegramFlagsStruct._AccessDemand = (((data >> 1) & 0x01) == 0x01) ? true : false;
+            TempTelegramFlagsStruct._FlowControl = (((data >> 0) & 0x01) == 0x01);
+            TempTelegramFlagsStruct._AccessDemand = (((data >> 1) & 0x01) == 0x01);
             TempTelegramFlagsStruct._Signature = (SignatureCode)(byte)(((data >> 2) & 0x03));
             TempTelegramFlagsStruct._SignatureStr = TempTelegramFlagsStruct._Signature.ToStringXTranslate();
-            TempTelegramFlagsStruct._Bidirectional = (((data >> 4) & 0x01) == 0x01) ? true : false;
-            TempTelegramFlagsStruct._AlwaysOn = (((data >> 4) & 0x01) == 0x01) ? true : false;
+            TempTelegramFlagsStruct._Bidirectional = (((data >> 4) & 0x01) == 0x01);
+            TempTelegramFlagsStruct._AlwaysOn = (((data >> 4) & 0x01) == 0x01);
             TempTelegramFlagsStruct._HopeCounter = (byte)(((data >> 5) & 0x03));
             return TempTelegramFlagsStruct;
         }
         public static TelegramStruct FillTelegramStruct(Byte[] data)
         {
-            TelegramStruct ServerTelegramStruct = new TelegramStruct();
+            TelegramStruct TempTelegramStruct = new TelegramStruct();
             if (data != null)
             {
                 if (data.Length > 1)
                 {
-                    ServerTelegramStruct._StatusTelegram = (StatusReceivedTelegramCode)data[0];
-                    ServerTelegramStruct._StatusTelegramStr = ServerTelegramStruct._StatusTelegram.ToStringXTranslate();
-                    ServerTelegramStruct._Req_Tlg = data[1];
-                    if (ServerTelegramStruct._Req_Tlg == 0xFF)
+                    TempTelegramStruct._StatusTelegram = (StatusReceivedTelegramCode)data[0];
+                    TempTelegramStruct._StatusTelegramStr = TempTelegramStruct._StatusTelegram.ToStringXTranslate();
+                    TempTelegramStruct._Req_Tlg = data[1];
+                    if (TempTelegramStruct._Req_Tlg == 0xFF)
                     {
-                        ServerTelegramStruct._Req_TlgStr = "Данная телеграмма не является ответом";
+                        TempTelegramStruct._Req_TlgStr = "Данная телеграмма не является ответом";
                     }
                     else
                     {
-                        ServerTelegramStruct._Req_TlgStr = " Данная телеграмма является ответом на запрос ID hex[ " + ServerTelegramStruct._Req_Tlg.ToString("X") + " ] dec[ " + ServerTelegramStruct._Req_Tlg + " ]";
+                        TempTelegramStruct._Req_TlgStr = " Данная телеграмма является ответом на запрос ID hex[ " + TempTelegramStruct._Req_Tlg.ToString("X") + " ] dec[ " + TempTelegramStruct._Req_Tlg + " ]";
                     }
                     if (data.Length > 11)
                     {
-                        ServerTelegramStruct._ExistMoreInfo = true;
-                        ServerTelegramStruct._TlgID = data[2];
-                        ServerTelegramStruct._Meter_ID = Utils.BytesToUInt16(data, 3);
-                        ServerTelegramStruct._Meter_ID_HEX = new byte[2];
-                        Array.Copy(data, 3, ServerTelegramStruct._Meter_ID_HEX, 0, 2);
-                        ServerTelegramStruct._ControlInfo = data[5];
-                        ServerTelegramStruct._Length = data[6];
-                        ServerTelegramStruct._AccessNumber = data[7];
-                        ServerTelegramStruct._Flags = FillTelegramFlagsStruct(Utils.BytesToUInt16(data,8));
-                        ServerTelegramStruct._StatusMeter = FillStatusStruct(data[10]);
-                        ServerTelegramStruct._Quality = data[11];
+                        TempTelegramStruct._ExistMoreInfo = true;
+                        TempTelegramStruct._TlgID = data[2];
+                        TempTelegramStruct._Meter_ID = Utils.BytesToUInt16(data, 3);
+                        TempTelegramStruct._Meter_ID_HEX = new byte[2];
+                        Array.Copy(data, 3, TempTelegramStruct._Meter_ID_HEX, 0, 2);
+                        TempTelegramStruct._ControlInfo = data[5];
+                        TempTelegramStruct._Length = data[6];
+                        TempTelegramStruct._AccessNumber = data[7];
+                        TempTelegramStruct._Flags = FillTelegramFlagsStruct(Utils.BytesToUInt16(data,8));
+                        TempTelegramStruct._StatusMeter = FillStatusStruct(data[10]);
+                        TempTelegramStruct._Quality = data[11];
                     }
                     else
                     {
-                        ServerTelegramStruct._ExistMoreInfo = false;
+                        TempTelegramStruct._ExistMoreInfo = false;
 
                     }
                 }
             }
 
-            return ServerTelegramStruct;
+            return TempTelegramStruct;
         }
 
         public static Confirmation_LocalDataStruct FillConfirmation_LocalDataStruct(Byte[] data)
