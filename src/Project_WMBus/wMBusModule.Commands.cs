@@ -23,7 +23,7 @@ namespace Project_WMBus
 			// Four bytes: start byte 0xA5, payload length high, payload length low, command code.
 			byte[] header = new byte[4];
 
-			header[0] = 0xA5;
+			header[0] = SFD;
 
 			// The length counts the whole data array including its leading command byte, so Ping
 			// sends 00 01. The ushort cast keeps only the low 16 bits of data.Length.
@@ -125,7 +125,7 @@ namespace Project_WMBus
 		public bool Cmd_Confirmation(ConfirmationCode ccode, Command reqcmd, byte[] reqdata = null)
 		{
 			byte[] data = {
-                              (byte)0x00,
+                              (byte)Command.Confirmation,
 							  (byte)ccode,    
 							  (byte)reqcmd  
                           };
@@ -164,7 +164,7 @@ namespace Project_WMBus
 
 
             // Order on the wire: command byte, RSSI, combined TTI byte, then the raw data.
-            byte[] data = { 0x01, rssi, tti_a };
+            byte[] data = { (byte)Command.RF_DATA, rssi, tti_a };
 
             if (rawdata != null && rawdata.Length > 0)
             {
@@ -184,7 +184,7 @@ namespace Project_WMBus
         {
             // Order on the wire: command byte, requested command, then any reqdata.
             byte[] data = {                             
-                              0x02,
+                              (byte)Command.LOCAL_DATA,
                               (byte)reqcmd
                           };
 
@@ -204,7 +204,7 @@ namespace Project_WMBus
         public bool Cmd_SetConfiguration(ConfigurationCode cc, byte[] param = null)
         {
             byte[] data = {                             
-                              0x05,
+                              (byte)Command.SetConfiguration,
 							  (byte)cc
                           };
 
@@ -225,7 +225,7 @@ namespace Project_WMBus
         public bool Cmd_GetConfiguration(ConfigurationCode cc)
 		{
             byte[] data = { 
-                              0x06,
+                              (byte)Command.GetConfiguration,
                               (byte)cc
                           };
 
@@ -261,9 +261,7 @@ namespace Project_WMBus
 		/// <returns>Version in string</returns>
 		public static string GetVersionStr(byte[] data)
 		{
-			Version v = new Version();
-
-			v = wMBusModule.GetVersion(data);
+			Version v = wMBusModule.GetVersion(data);
 
 			// Each part is printed in decimal. The nibble parts run 0..15 and the third part runs
 			// 0..255.
@@ -279,7 +277,7 @@ namespace Project_WMBus
             // For a one-byte payload, GetFrame copies no data. The frame is A5 00 01 0A plus the
             // CRC of {0x0A}.
             byte[] data = { 
-                              0x0A
+                              (byte)Command.Ping
                           };
 
 			return SendBytes(GetFrame(GetHeader(Command.Ping, data), data, GetFooter(data)));
@@ -293,7 +291,7 @@ namespace Project_WMBus
 		public bool Cmd_PowerDownOnIdle(PowerDownOnIdleCode mode)
 		{
             byte[] data = { 
-                              0x0B,
+                              (byte)Command.PowerDownOnIdle,
                               (byte)mode
                           };
 
@@ -305,7 +303,7 @@ namespace Project_WMBus
         /// </summary>
         public bool Cmd_GetStatus()
         {
-            byte[] data = { (byte)0x20 };
+            byte[] data = { (byte)Command.GetStatus };
 
             return SendBytes(GetFrame(GetHeader(Command.GetStatus, data), data, GetFooter(data)));
         }
@@ -316,7 +314,7 @@ namespace Project_WMBus
         public bool Cmd_MemorySynchronization()
         {
             byte[] data = { 
-                              (byte)0x21
+                              (byte)Command.MemorySynchronization
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.MemorySynchronization, data), data, GetFooter(data)));
@@ -329,7 +327,7 @@ namespace Project_WMBus
 		public bool Cmd_CleanUpLostTelegrams()
         {
             byte[] data = {
-                              (byte)0xFA
+                              (byte)Command.CleanUpLostTelegrams
                           };
 
 			return SendBytes(GetFrame(GetHeader(Command.CleanUpLostTelegrams, data), data, GetFooter(data)));
@@ -342,7 +340,7 @@ namespace Project_WMBus
         public bool Cmd_ManufacturerSpecificProtocol(byte[] reqdata)
         {
             byte[] data = {
-                              (byte)0xFB
+                              (byte)Command.ManufacturerSpecificProtocol
                           };
 
             if (reqdata != null && reqdata.Length > 0)
@@ -361,7 +359,7 @@ namespace Project_WMBus
 		public bool Cmd_Internal_Events(InternalEventsCode ev)
 		{
             byte[] data = { 
-                              (byte)0xFC,
+                              (byte)Command.InternalModuleEvent,
                               (byte)ev
                           };
 
@@ -374,7 +372,7 @@ namespace Project_WMBus
 		public bool Cmd_Reset()
 		{
             byte[] data = { 
-                              (byte)0xFF
+                              (byte)Command.Reset
                           };
 
              return SendBytes(GetFrame(GetHeader(Command.Reset, data), data, GetFooter(data)));
@@ -386,7 +384,7 @@ namespace Project_WMBus
         public bool Cmd_SetError(ErrorCode ercode)
         {
             byte[] data = { 
-                              (byte)0x30,
+                              (byte)Command.SetError,
                               (byte)ercode
                           };
 
@@ -400,7 +398,7 @@ namespace Project_WMBus
 		public bool Cmd_SetAlarm(AlarmCode alcodes)
 		{
             byte[] data = { 
-                              (byte)0x31, 
+                              (byte)Command.SetAlarm, 
                               (byte)alcodes
                           };
 
@@ -417,7 +415,7 @@ namespace Project_WMBus
                 // The short form is 3 bytes: command, telegram status, requested telegram. With
                 // _ExistMoreInfo set, the payload grows to 13 bytes.
                 byte[] data = { 
-                              (byte)0x33,
+                              (byte)Command.Event_TelegramAvailable,
                               (byte)TlgStruct._StatusTelegram,
                               TlgStruct._Req_Tlg };
 
@@ -457,7 +455,7 @@ namespace Project_WMBus
 		{
             // The payload is 10 bytes: command, 8-byte address, quality.
             byte[] data = {                             
-                              0x34 
+                              (byte)Command.Event_NewMeter 
                           };
 
 			if (address != null)
@@ -491,7 +489,7 @@ namespace Project_WMBus
         {
             // The payload is the command byte followed by the 2-byte meter id, 3 bytes in all.
             byte[] data = { 
-                              (byte)0x35
+                              (byte)Command.Event_ACC_DMD_received
                           };
 
             // A null id or one not exactly 2 bytes long returns false without writing to the port.
@@ -520,7 +518,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x36
+                              (byte)Command.Event_UserDataRequested
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.Event_UserDataRequested, data), data, GetFooter(data)));
@@ -533,7 +531,7 @@ namespace Project_WMBus
         {
             // Convert.ToByte maps Overwrite to 1 or 0.
             byte[] data = { 
-                              (byte)0x37,
+                              (byte)Command.SetUserData,
                               (byte)tlg_id,
                               Convert.ToByte(Overwrite)
                           };
@@ -557,7 +555,7 @@ namespace Project_WMBus
         public bool Cmd_Event_PacketSent(byte tlg_id)
         {
             byte[] data = { 
-                              (byte)0x38,
+                              (byte)Command.Event_PacketSent,
                               (byte)tlg_id
                           };
 
@@ -570,7 +568,7 @@ namespace Project_WMBus
         public bool Cmd_Event_AlarmTelegramTransmitted()
         {
             byte[] data = { 
-                              (byte)0x39
+                              (byte)Command.Event_AlarmTelegramTransmitted
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.Event_AlarmTelegramTransmitted, data), data, GetFooter(data)));
@@ -584,7 +582,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x3A
+                              (byte)Command.Event_ACC_DMD_telegramReceived
                           };
 
             if (meter_id != null)
@@ -611,7 +609,7 @@ namespace Project_WMBus
         public bool Cmd_DestroyTelegram(byte tlg_id)
         {
             byte[] data = {                               
-                              (byte)0x40,
+                              (byte)Command.DestroyTelegram,
                               (byte)tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.DestroyTelegram, data), data, GetFooter(data)));
@@ -624,7 +622,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x41
+                              (byte)Command.SendInstallationRequest
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.SendInstallationRequest, data), data, GetFooter(data)));
@@ -637,7 +635,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x44, 
+                              (byte)Command.SetAccessibilityOfTheMeterDevice, 
                               (byte)Accessibility
                           };
 
@@ -651,7 +649,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x45
+                              (byte)Command.GetAccessibilityOfTheMeterDevice
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.GetAccessibilityOfTheMeterDevice, data), data, GetFooter(data)));
@@ -665,7 +663,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x46
+                              (byte)Command.SendCommandClockSynchronization
                           };
 
             if (meter_id != null)
@@ -693,7 +691,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x47
+                              (byte)Command.SendErrorRequest
                           };
 
             if (meter_id != null)
@@ -721,7 +719,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x48
+                              (byte)Command.SendUserDataRequest
                           };
 
             if (meter_id != null)
@@ -748,7 +746,7 @@ namespace Project_WMBus
         public bool Cmd_ReadApplicationError(byte tlg_id)
         {
             byte[] data = {                               
-                              (byte)0x4A,
+                              (byte)Command.ReadApplicationError,
                               (byte)tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.ReadApplicationError, data), data, GetFooter(data)));
@@ -761,7 +759,7 @@ namespace Project_WMBus
         public bool Cmd_SetErrorFlags(ApplicationErrorCode errors)
         {
             byte[] data = { 
-                              (byte)0x4C,
+                              (byte)Command.SetErrorFlags,
                               (byte)errors
                           };
 
@@ -774,7 +772,7 @@ namespace Project_WMBus
         public bool Cmd_ClearErrorFlags(ApplicationErrorCode errors)
         {
             byte[] data = { 
-                              (byte)0x4D,
+                              (byte)Command.ClearErrorFlags,
                               (byte)errors 
                           };
 
@@ -787,7 +785,7 @@ namespace Project_WMBus
         public bool Cmd_OpenBidirectionalCommunication(byte tlg_id)
         {
             byte[] data = {                               
-                              (byte)0x4E,
+                              (byte)Command.OpenBidirectionalCommunication,
                               (byte)tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.OpenBidirectionalCommunication, data), data, GetFooter(data)));
@@ -800,7 +798,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x4F
+                              (byte)Command.CloseBidirectionalCommunication
                           };
 
             if (meter_id != null)
@@ -827,7 +825,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x50
+                              (byte)Command.AddMeterDevice
                           };
 
             if (address != null)
@@ -875,7 +873,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x51
+                              (byte)Command.RemoveMeterDevice
                           };
 
             if (meter_id != null)
@@ -901,7 +899,7 @@ namespace Project_WMBus
         public bool Cmd_GetNumberOfConnectedDevices()
         {
             byte[] data = { 
-                              (byte)0x52
+                              (byte)Command.GetNumberOfConnectedDevices
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.GetNumberOfConnectedDevices, data), data, GetFooter(data)));
@@ -914,7 +912,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x53
+                              (byte)Command.GetAddressOfMeterDevice
                           };
 
             if (meter_id != null)
@@ -941,7 +939,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x54,
+                              (byte)Command.CreateASpontaneousTelegram,
                               ControlInfo
                           };
 
@@ -971,7 +969,7 @@ namespace Project_WMBus
         public bool Cmd_SendASpontaneousTelegram(byte tlg_id)
         {
             byte[] data = {                               
-                              (byte)0x55,
+                              (byte)Command.SendASpontaneousTelegram,
                               (byte)tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.SendASpontaneousTelegram, data), data, GetFooter(data)));
@@ -985,7 +983,7 @@ namespace Project_WMBus
         {
             // Parameter order on the wire: telegram id, length, offset.
             byte[] data = {                               
-                              (byte)0x56,
+                              (byte)Command.ReadData,
                               (byte)tlg_id,
                               len,
                               offset
@@ -1002,7 +1000,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x57
+                              (byte)Command.GetRfAdapterAddressOfAMeter
                           };
 
             if (meter_id != null)
@@ -1029,7 +1027,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x58
+                              (byte)Command.SetRfAdapterAddressOfAMeter
                           };
 
             if (meter_id != null)
@@ -1068,7 +1066,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x59
+                              (byte)Command.GetMeterSpecificEncryptionKey
                           };
 
             if (meter_id != null)
@@ -1095,7 +1093,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x5A
+                              (byte)Command.SetMeterSpecificEncryptionKey
                           };
 
             if (meter_id != null)
@@ -1135,7 +1133,7 @@ namespace Project_WMBus
         {
 
             byte[] data = { 
-                              (byte)0x5B
+                              (byte)Command.GetListIndexOfMeterDevice
                           };
 
             if (address != null)
@@ -1163,7 +1161,7 @@ namespace Project_WMBus
 
             // The telegram id precedes the 8-byte address, giving a 10-byte payload.
             byte[] data = { 
-                              (byte)0x5C,
+                              (byte)Command.SetLongHeaderAplAddress,
                               telegram_id
                           };
 
@@ -1190,7 +1188,7 @@ namespace Project_WMBus
         public bool Cmd_GetLongHeaderAddress(byte telegram_id)
         {
             byte[] data = {                               
-                              (byte)0x5D,
+                              (byte)Command.GetLongHeaderAplAddress,
                               telegram_id
                           }; 
 
@@ -1205,10 +1203,9 @@ namespace Project_WMBus
         public bool Cmd_ReadTheWholeTelegramAndDestroyItAfterwards(byte tlg_id)
         {
             byte[] data = {                               
-                              (byte)0x5E,
+                              (byte)Command.ReceiveAWholeTelegram,
                               (byte)tlg_id }; 
 
-            // ReceiveAWholeTelegram is 0x5E, the same value as data[0].
             return SendBytes(GetFrame(GetHeader(Command.ReceiveAWholeTelegram, data), data, GetFooter(data)));
         }
 
@@ -1346,8 +1343,8 @@ namespace Project_WMBus
 		public enum Command : byte
 		{
 			/// <summary>
-			/// Each value here is also written as data[0] by its Cmd_ method, and GetFrame sends
-			/// data[0] as the command byte, so a value and its method must change together.
+			/// Each Cmd_ method writes its value as data[0], and GetFrame sends data[0] as the
+			/// command byte.
 			/// </summary>
 			Confirmation = 0x00,
 			RF_DATA = 0x01,
