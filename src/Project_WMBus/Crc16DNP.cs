@@ -18,15 +18,15 @@ namespace Project_WMBus
                 {
                     // Feedback bit is the XOR of the CRC's top bit and the data byte's top bit;
                     // both are moved to bit 7 so one comparison tests them.
-                    if (((int)((crcValue & 0x8000) >> 8) ^ (int)(newByte & 0x80)) > 0)
+                    if ((((crcValue & 0x8000) >> 8) ^ (newByte & 0x80)) > 0)
                     {
-                        crcValue = ((UInt16)((ushort)(crcValue << 1) ^ POLYNOM));
+                        crcValue = (UInt16)((crcValue << 1) ^ POLYNOM);
                     }
                     else
                     {
-                        crcValue = ((ushort)(crcValue << 1));
+                        crcValue = (UInt16)(crcValue << 1);
                     }
-                    newByte = ((byte)(newByte << 1));
+                    newByte = (byte)(newByte << 1);
                 }
                 return crcValue;
             }

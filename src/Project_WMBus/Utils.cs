@@ -20,7 +20,7 @@ namespace Project_WMBus
             // The first three bytes are left out of the checksum. A buffer of three bytes or fewer
             // is checksummed whole, so a 3-byte buffer is covered entirely rather than over
             // nothing.
-            if (buff.Length > (int)(3))
+            if (buff.Length > 3)
             {
                 buff_ = new Byte[buff.Length - 3];
                 Array.Copy(buff, 3, buff_, 0, buff.Length - 3);

@@ -78,13 +78,13 @@ namespace Project_WMBus
         /// </summary>
         public static List<Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>> devices = new List<Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>>
         {                                                                               //             version
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)52890,wMBusModule.DeviceTypeCode.Water,0x23,"УРСВ-011"), 
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)52890,wMBusModule.DeviceTypeCode.Heat,0x23,"ТСР-К"),
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Water,0x23,"УРСВ-311"), 
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Heat,0x23,"ТСР-К"),
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Water,0x24,"УРСВ-011"), 
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Heat,0x25,"ТСР-К"),
-            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>((int)23372,wMBusModule.DeviceTypeCode.Water,0x26,"Вертушка")
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(52890,wMBusModule.DeviceTypeCode.Water,0x23,"УРСВ-011"), 
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(52890,wMBusModule.DeviceTypeCode.Heat,0x23,"ТСР-К"),
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(23372,wMBusModule.DeviceTypeCode.Water,0x23,"УРСВ-311"), 
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(23372,wMBusModule.DeviceTypeCode.Heat,0x23,"ТСР-К"),
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(23372,wMBusModule.DeviceTypeCode.Water,0x24,"УРСВ-011"), 
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(23372,wMBusModule.DeviceTypeCode.Heat,0x25,"ТСР-К"),
+            new Tuple<int, wMBusModule.DeviceTypeCode, Byte, string>(23372,wMBusModule.DeviceTypeCode.Water,0x26,"Вертушка")
         };
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Project_WMBus
             DataStruct result = new DataStruct();
             if (VDBs != null)
             {
-                if (VDBs.Length == (int)10)
+                if (VDBs.Length == 10)
                 {
                     result._DateTime = wMBusModule.TypeIToDateTime(VDBs[0]._Data);
                     // Each block's data is read little-endian from offset 0 and must be at least
@@ -116,7 +116,7 @@ namespace Project_WMBus
 
                     return result;
                 }
-                else if (VDBs.Length == (int)4)
+                else if (VDBs.Length == 4)
                 {
                     result._Volume_Heat = BitConverter.ToUInt64(VDBs[0]._Data, 0);
                     result._TimeWork = BitConverter.ToUInt32(VDBs[1]._Data, 0);

@@ -532,7 +532,7 @@ namespace Project_WMBus
             // Convert.ToByte maps Overwrite to 1 or 0.
             byte[] data = { 
                               (byte)Command.SetUserData,
-                              (byte)tlg_id,
+                              tlg_id,
                               Convert.ToByte(Overwrite)
                           };
 
@@ -556,7 +556,7 @@ namespace Project_WMBus
         {
             byte[] data = { 
                               (byte)Command.Event_PacketSent,
-                              (byte)tlg_id
+                              tlg_id
                           };
 
             return SendBytes(GetFrame(GetHeader(Command.Event_PacketSent, data), data, GetFooter(data)));
@@ -610,7 +610,7 @@ namespace Project_WMBus
         {
             byte[] data = {                               
                               (byte)Command.DestroyTelegram,
-                              (byte)tlg_id }; 
+                              tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.DestroyTelegram, data), data, GetFooter(data)));
         }
@@ -747,7 +747,7 @@ namespace Project_WMBus
         {
             byte[] data = {                               
                               (byte)Command.ReadApplicationError,
-                              (byte)tlg_id }; 
+                              tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.ReadApplicationError, data), data, GetFooter(data)));
         }
@@ -786,7 +786,7 @@ namespace Project_WMBus
         {
             byte[] data = {                               
                               (byte)Command.OpenBidirectionalCommunication,
-                              (byte)tlg_id }; 
+                              tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.OpenBidirectionalCommunication, data), data, GetFooter(data)));
         }
@@ -970,7 +970,7 @@ namespace Project_WMBus
         {
             byte[] data = {                               
                               (byte)Command.SendASpontaneousTelegram,
-                              (byte)tlg_id }; 
+                              tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.SendASpontaneousTelegram, data), data, GetFooter(data)));
         }
@@ -984,7 +984,7 @@ namespace Project_WMBus
             // Parameter order on the wire: telegram id, length, offset.
             byte[] data = {                               
                               (byte)Command.ReadData,
-                              (byte)tlg_id,
+                              tlg_id,
                               len,
                               offset
                           };
@@ -1204,7 +1204,7 @@ namespace Project_WMBus
         {
             byte[] data = {                               
                               (byte)Command.ReceiveAWholeTelegram,
-                              (byte)tlg_id }; 
+                              tlg_id }; 
 
             return SendBytes(GetFrame(GetHeader(Command.ReceiveAWholeTelegram, data), data, GetFooter(data)));
         }

@@ -151,7 +151,7 @@ namespace Project_WMBus
 
         private static GetEvent_TelegramAvailableAnswer read_NextTelegram_Answer;
 
-        private static GetEvent_NewMeter read_NewNeter_Answer;
+        private static GetEvent_NewMeter read_NewMeter_Answer;
 
         private static GetAnswer clearTheReceiveChannel_Answer;
 
@@ -167,7 +167,7 @@ namespace Project_WMBus
 
         private static GetAnswer acknowledgeAndPreserveNextAddress_Answer;
 
-        private static GetAnswer tx_descardme_DATA_ToTheTxChannel_Answer;
+        private static GetAnswer tx_discard_ME_DATA_ToTheTxChannel_Answer;
 
         private static GetAnswer readFromRxChannel_Next_ME_Telegram_Answer;
 
