@@ -40,7 +40,7 @@ namespace Project_PELVOMEX_monitor
                 // Reads the label text after the Invoke above has set it. Invoke is synchronous,
                 // so the value is already current here.
                 CurrentReport.Ident = lb_identificator_meter_value.Text;
-                CurrentReport.FullIdent = Utils.ConvertByteArrayToHexString(IdentStruct._Identificator.ToArray());
+                CurrentReport.FullIdent = Utils.ConvertByteArrayToHexString(IdentStruct._Identificator);
                 // The report is saved before the device name is looked up below. The saved record
                 // holds the time, the full identifier and the raw data, not the DeviceName.
                 SaveDataToXML(CurrentReport);
@@ -64,11 +64,11 @@ namespace Project_PELVOMEX_monitor
                 // Looks for a known device by manufacturer, type and version. With no match, the
                 // name falls back to the translated type name.
                 if (VzljotwMBusDevices.devices.Any(
-                    Tuple => Tuple.Item1 == (int)Utils.BytesToUInt16(IdentStruct._ManufacturerID, 0) &&
+                    Tuple => Tuple.Item1 == Utils.BytesToUInt16(IdentStruct._ManufacturerID, 0) &&
                     Tuple.Item2 == IdentStruct._Type && Tuple.Item3 == IdentStruct._Version))
                 {
                     CurrentReport.DeviceName = VzljotwMBusDevices.devices.First(
-                        Tuple => Tuple.Item1 == (int)Utils.BytesToUInt16(IdentStruct._ManufacturerID, 0) &&
+                        Tuple => Tuple.Item1 == Utils.BytesToUInt16(IdentStruct._ManufacturerID, 0) &&
                         Tuple.Item2 == IdentStruct._Type && Tuple.Item3 == IdentStruct._Version).Item4;
                 }
                 else
@@ -101,7 +101,6 @@ namespace Project_PELVOMEX_monitor
                     // new row shows this time too.
                     lv_item.Tag = DateTime.Now;
                     lv_item.SubItems[3].Text = ((DateTime)lv_item.Tag).ToString();
-                    Items = null;
                 });
                 if (IdentStruct._Type == wMBusModule.DeviceTypeCode.Heat)
                 {

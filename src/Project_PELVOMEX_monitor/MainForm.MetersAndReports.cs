@@ -25,7 +25,7 @@ namespace Project_PELVOMEX_monitor
                 tb_answer.Invoke(new MethodInvoker(() => tb_answer.AppendText(" Адрес: [" + BitConverter.ToString(Address._Identificator) + "]" + Environment.NewLine)));
                 tb_answer.Invoke(new MethodInvoker(() => tb_answer.AppendText(" Сериный номер: [" + BitConverter.ToString(Address._IdentNumber) + "]" + Environment.NewLine)));
                 tb_answer.Invoke(new MethodInvoker(() => tb_answer.AppendText(" Версия: [" + Address._Version + "]" + Environment.NewLine)));
-                tb_answer.Invoke(new MethodInvoker(() => tb_answer.AppendText(" Тип: [" + EnumExtenders.ToStringXTranslate((Enum)Address._Type) + "]" + Environment.NewLine)));
+                tb_answer.Invoke(new MethodInvoker(() => tb_answer.AppendText(" Тип: [" + EnumExtenders.ToStringXTranslate(Address._Type) + "]" + Environment.NewLine)));
                 tb_answer.Invoke(new MethodInvoker(() => tb_answer.AppendText("Для подключения к нему, выберите его в списке \"Найденные измерители\"" + Environment.NewLine)));
 
                 // This selects the first entry, which is not necessarily the address just added.
@@ -44,7 +44,7 @@ namespace Project_PELVOMEX_monitor
             if (VzljotwMBusDevices.devices.Any(Tuple => Tuple.Item1 == Utils.BytesToUInt16(Address._ManufacturerID, 0) && Tuple.Item2 == Address._Type && Tuple.Item3 == Address._Version))
                 lv_item.SubItems.Add(VzljotwMBusDevices.devices.First(Tuple => Tuple.Item1 == Utils.BytesToUInt16(Address._ManufacturerID, 0) && Tuple.Item2 == Address._Type && Tuple.Item3 == Address._Version).Item4);
             else
-                lv_item.SubItems.Add(EnumExtenders.ToStringXTranslate((Enum)Address._Type));
+                lv_item.SubItems.Add(EnumExtenders.ToStringXTranslate(Address._Type));
             // Two empty sub-items make SubItems[2] and SubItems[3] exist; [3] holds the last-seen
             // time and [2] is cleared when connecting.
             lv_item.SubItems.Add("");
@@ -70,7 +70,6 @@ namespace Project_PELVOMEX_monitor
                         lv_items.Tag = DateTime.Now;
                         lv_items.SubItems[3].Text = ((DateTime)lv_items.Tag).ToString();
                     }
-                lv_item_search = null;
             }));
         }
 
@@ -142,7 +141,7 @@ namespace Project_PELVOMEX_monitor
                 MessageBox.Show("Содержимое поля \"Серийный номер\" должно быть числом!");
                 return;
             }
-            byte[] buff = new byte[8];
+            byte[] buff;
             
             // The command to remove all meters is sent first, with a 2 s pause, before the add
             // command at the end of this method.
@@ -152,10 +151,9 @@ namespace Project_PELVOMEX_monitor
 
             // The serial is padded to 8 decimal digits and those digits are read as hex bytes:
             // 1234567 becomes "01234567", then bytes 01 23 45 67.
-            buff = Utils.ConvertHexStringToByteArray(string.Format("{0:d8}", uint.Parse(tb_meter_serial.Text)));
+            buff = Utils.ConvertHexStringToByteArray(string.Format("{0:d8}", SN));
             tb_ad2.Text = Utils.ConvertByteArrayToHexString(buff);
 
-            buff = null;
             // Any unlisted type gets the same two values as УРСВ-011.
             switch (cb_meter_type.Text)
             {
@@ -278,7 +276,6 @@ namespace Project_PELVOMEX_monitor
                 else
                     writer.WriteLine("Дата/время получения данных;Идентификатор;Уровень сигнала;Дата/время текущие;Объем текущий;Общее время наработки текущее;Общее время работы без ошибок текущее;НС1 текущая;НС2 текущая;НС3 текущая;НС4 текущая;НС5 текущая;НС6 текущая;НС7 текущая;НС8 текущая;НС9 текущая;НС10 текущая;НС11 текущая;Дата/время последней месячной архивной записи;Объем арх. записи;Время наработки арх. записи;Время работы без ошибок арх. записи;НС1 арх. записи;НС2 арх. записи;НС3 арх. записи;НС4 арх. записи;НС5 арх. записи;НС6 арх. записи;НС7 арх. записи;НС8 арх. записи;НС9 арх. записи;НС10 арх. записи;НС11 арх. записи;");
             }
-            info = null;
             // The row layout must match the header: Version 38 writes 7 fields, every other
             // version writes 33 (18 current plus 15 archive), each ending with ';'.
             if (CurrentReport.Version == 38)
@@ -360,7 +357,7 @@ namespace Project_PELVOMEX_monitor
             xDoc.Load(Application.StartupPath + @"\export.asdp");
             mainNode = null;
             foreach (XmlNode x in xDoc.ChildNodes)
-                if ((string)x.Name == "DataPackage")
+                if (x.Name == "DataPackage")
                 {
                     mainNode = x;
                     break;
@@ -370,7 +367,7 @@ namespace Project_PELVOMEX_monitor
             if (mainNode == null) return;
             responseNodes = null;
             foreach (XmlNode x in mainNode.ChildNodes)
-                if ((string)x.Name == "Responses")
+                if (x.Name == "Responses")
                 {
                     responseNodes = x;
                     break;

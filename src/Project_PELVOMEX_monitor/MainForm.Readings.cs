@@ -10,15 +10,15 @@ namespace Project_PELVOMEX_monitor
                 /// Handles one complete answer telegram. It runs off the UI thread, so every
                 /// control change goes through Invoke. VDBs are read by position, and the array
                 /// length alone picks the layout: 10 blocks give current and archive readings, 4
-                /// blocks give a last report. Any other length, and any _AskType other than 0 or
+                /// blocks give a last report. Any other length, and any _AskType other than Confirmation or
                 /// LOCAL_DATA, leaves the form and the table unchanged.
                 /// </summary>
                 private void ReceiveAWholeTelegramAnswer(wMBusModule.Confirmation_LocalDataStruct Data, wMBusModule.VDBStruct[] VDBs)
         {
             #region без ответа
-            // An _AskType of 0 means no reply came. Only the answer box changes, and the previous
-            // readings stay on screen.
-            if (Data._AskType == 0)
+            // An _AskType of Confirmation means no reply came. Only the answer box changes, and the
+            // previous readings stay on screen.
+            if (Data._AskType == wMBusModule.Command.Confirmation)
             {
                 tb_answer.Invoke(new MethodInvoker(delegate { tb_answer.Text = "No answer"; }));
             }
@@ -103,7 +103,7 @@ namespace Project_PELVOMEX_monitor
                     #region блок флагов
                     // The flags are decoded only for a 16-bit block with a second-extension VIF
                     // and at least one VIFE. The first VIFE must also be 23. If any test fails and
-                    // the length is not d0, the panels keep their previous colours.
+                    // the length is not NoData, the panels keep their previous colours.
                     if (VDBs[4]._DIF._Length == wMBusModule.DataLengthAndCodingCode.i16bit && VDBs[4]._VIF._UnitAndMultiplier == wMBusModule.PrimaryVIFCode.SecondExtensionOfVIFCodes && VDBs[4]._VIFEs.Length > 0)
                     {
                         if (VDBs[4]._VIFEs[0]._UnitAndMultiplier == 23)
@@ -146,17 +146,17 @@ namespace Project_PELVOMEX_monitor
                     // The report flags are taken from the panel colours, not from the data, so
                     // they depend on the panel colours set above. A skipped decode leaves the old
                     // colours, and the report repeats the old flags.
-                    CurrentReport.CurrentData.NS1 = (pnl_c_0.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS2 = (pnl_c_1.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS3 = (pnl_c_2.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS4 = (pnl_c_3.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS5 = (pnl_c_4.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS6 = (pnl_c_5.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS7 = (pnl_c_8.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS8 = (pnl_c_9.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS9 = (pnl_c_10.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS10 = (pnl_c_11.BackColor == Color.Green) ? true : false;
-                    CurrentReport.CurrentData.NS11 = (pnl_c_12.BackColor == Color.Green) ? true : false;
+                    CurrentReport.CurrentData.NS1 = (pnl_c_0.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS2 = (pnl_c_1.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS3 = (pnl_c_2.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS4 = (pnl_c_3.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS5 = (pnl_c_4.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS6 = (pnl_c_5.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS7 = (pnl_c_8.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS8 = (pnl_c_9.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS9 = (pnl_c_10.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS10 = (pnl_c_11.BackColor == Color.Green);
+                    CurrentReport.CurrentData.NS11 = (pnl_c_12.BackColor == Color.Green);
                     #endregion
                     #endregion
                     #region блок архивных данных
@@ -240,17 +240,17 @@ namespace Project_PELVOMEX_monitor
                         pnl_a_12.Invoke(new MethodInvoker(delegate { pnl_a_12.BackColor = Color.Gray; }));
 
                     }
-                    CurrentReport.ArchData.NS1 = (pnl_a_0.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS2 = (pnl_a_1.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS3 = (pnl_a_2.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS4 = (pnl_a_3.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS5 = (pnl_a_4.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS6 = (pnl_a_5.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS7 = (pnl_a_8.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS8 = (pnl_a_9.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS9 = (pnl_a_10.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS10 = (pnl_a_11.BackColor == Color.Green) ? true : false;
-                    CurrentReport.ArchData.NS11 = (pnl_a_12.BackColor == Color.Green) ? true : false;
+                    CurrentReport.ArchData.NS1 = (pnl_a_0.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS2 = (pnl_a_1.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS3 = (pnl_a_2.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS4 = (pnl_a_3.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS5 = (pnl_a_4.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS6 = (pnl_a_5.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS7 = (pnl_a_8.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS8 = (pnl_a_9.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS9 = (pnl_a_10.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS10 = (pnl_a_11.BackColor == Color.Green);
+                    CurrentReport.ArchData.NS11 = (pnl_a_12.BackColor == Color.Green);
                     #endregion
                     #endregion
                     #region запись данных в таблицу
@@ -325,7 +325,7 @@ namespace Project_PELVOMEX_monitor
                     // Only NS1 is written here. NS2 to NS11 and all of ArchData keep the values
                     // from the previous 10-block answer, and those old values go into the row
                     // added below.
-                    CurrentReport.CurrentData.NS1 = (pnl_c_1_t.BackColor == Color.Green) ? true : false;
+                    CurrentReport.CurrentData.NS1 = (pnl_c_1_t.BackColor == Color.Green);
                     #endregion
                     #endregion
                     #region запись данных в таблицу

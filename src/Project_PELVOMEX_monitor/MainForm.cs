@@ -434,11 +434,11 @@ namespace Project_PELVOMEX_monitor {
 			}
 		}
 		/// <summary>
-		/// The same event carries either the confirmation (_AskType 0) or the key data
+		/// The same event carries either the confirmation (_AskType Confirmation) or the key data
 		/// (LOCAL_DATA). Any other ask type is not logged.
 		/// </summary>
 		void GetEncryptionKeyAnswer(wMBusModule.Confirmation_LocalDataStruct Data, wMBusModule.ConfigurationStruct ConfigData) {
-			if (Data._AskType == 0) {
+			if (Data._AskType == wMBusModule.Command.Confirmation) {
 				tb_answer.Invoke(new MethodInvoker(delegate {
 				                                   	tb_answer.AppendText("Ответ на [Прочитать ключ шифрования модуля]: [" + Data._ConfirmCodeStr + "]" + Environment.NewLine);
 				                                   }));
@@ -513,13 +513,13 @@ namespace Project_PELVOMEX_monitor {
 		}
 		/// <summary>
 		/// Both add-meter buttons share this handler because they send the same command. The log
-		/// text therefore can't tell which button was used. As with the key read, _AskType 0 is a
+		/// text therefore can't tell which button was used. As with the key read, _AskType Confirmation is a
 		/// confirmation and LOCAL_DATA carries bytes.
 		/// </summary>
 		void AddMeterDeviceWithKeyAnswer(wMBusModule.Confirmation_LocalDataStruct Data) {
 			// отображение ответа
 
-			if (Data._AskType==0) {
+			if (Data._AskType==wMBusModule.Command.Confirmation) {
 				// вывод в лог
 				tb_answer.Invoke(new MethodInvoker(delegate {
 				                                   tb_answer.AppendText("Ответ на [Добавить измеритель с идентификатором (и ключом шифрования)]: [" + Data._ConfirmCodeStr + "]" + Environment.NewLine);
