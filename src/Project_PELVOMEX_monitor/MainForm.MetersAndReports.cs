@@ -141,7 +141,6 @@ namespace Project_PELVOMEX_monitor
                 MessageBox.Show("Содержимое поля \"Серийный номер\" должно быть числом!");
                 return;
             }
-            byte[] buff;
             
             // The command to remove all meters is sent first, with a 2 s pause, before the add
             // command at the end of this method.
@@ -151,7 +150,7 @@ namespace Project_PELVOMEX_monitor
 
             // The serial is padded to 8 decimal digits and those digits are read as hex bytes:
             // 1234567 becomes "01234567", then bytes 01 23 45 67.
-            buff = Utils.ConvertHexStringToByteArray(string.Format("{0:d8}", SN));
+            byte[] buff = Utils.ConvertHexStringToByteArray(string.Format("{0:d8}", SN));
             tb_ad2.Text = Utils.ConvertByteArrayToHexString(buff);
 
             // Any unlisted type gets the same two values as УРСВ-011.

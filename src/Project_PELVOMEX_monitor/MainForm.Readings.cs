@@ -10,8 +10,8 @@ namespace Project_PELVOMEX_monitor
                 /// Handles one complete answer telegram. It runs off the UI thread, so every
                 /// control change goes through Invoke. VDBs are read by position, and the array
                 /// length alone picks the layout: 10 blocks give current and archive readings, 4
-                /// blocks give a last report. Any other length, and any _AskType other than Confirmation or
-                /// LOCAL_DATA, leaves the form and the table unchanged.
+                /// blocks give a last report. Any other length, and any _AskType other than
+                /// Confirmation or LOCAL_DATA, leaves the form and the table unchanged.
                 /// </summary>
                 private void ReceiveAWholeTelegramAnswer(wMBusModule.Confirmation_LocalDataStruct Data, wMBusModule.VDBStruct[] VDBs)
         {

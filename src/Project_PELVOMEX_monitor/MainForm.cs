@@ -513,8 +513,8 @@ namespace Project_PELVOMEX_monitor {
 		}
 		/// <summary>
 		/// Both add-meter buttons share this handler because they send the same command. The log
-		/// text therefore can't tell which button was used. As with the key read, _AskType Confirmation is a
-		/// confirmation and LOCAL_DATA carries bytes.
+		/// text therefore can't tell which button was used. As with the key read, _AskType
+		/// Confirmation is a confirmation and LOCAL_DATA carries bytes.
 		/// </summary>
 		void AddMeterDeviceWithKeyAnswer(wMBusModule.Confirmation_LocalDataStruct Data) {
 			// отображение ответа
